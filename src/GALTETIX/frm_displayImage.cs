@@ -5,13 +5,11 @@ using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using System.IO;
-using GALTETIX.ENUMS.PATTERNMODES;
+using static GALTETIX.ENUMS.PATTERNMODES;
 using System.Runtime.InteropServices;
-using GALTETIX.IO;
 using System.Drawing.Imaging;
 using System.ComponentModel;
 using GENERATED = GALTETIX.GRAPHICS.GENERATED;
-using GALTETIX.SUBFUNCTIONS;
 using GALTETIX.STRUCTS;
 
 namespace GALTETIX

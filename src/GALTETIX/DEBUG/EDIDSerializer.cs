@@ -6,7 +6,6 @@ using System.IO;
 using System.Windows.Forms;
 using System.Text.RegularExpressions;
 using GALTETIX.STRUCTS;
-using GALTETIX.GENUI;
 
 namespace GALTETIX.DEBUG
 {

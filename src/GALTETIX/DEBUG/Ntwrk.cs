@@ -4,7 +4,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using Meltenex.GenericTCP;
-using GALTETIX.ENUMS.DEVICES;
+using static GALTETIX.ENUMS.DEVICES;
 
 namespace GALTETIX.DEBUG
 {

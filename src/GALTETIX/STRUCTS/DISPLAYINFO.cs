@@ -3,12 +3,9 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using System.Drawing;
-using GALTETIX.ENUMS.FORCEMODES;
-using GALTETIX.STRING;
-using GALTETIX.ENUMS.PATTERNMODES;
-using GALTETIX.ENUMS.GENERATEDMODE;
-using GALTETIX.STRUCTS.GENERATED.PATTERNS;
-using GALTETIX.GRAPHICS.GENERATED;
+using static GALTETIX.ENUMS.FORCEMODES;
+using static GALTETIX.ENUMS.PATTERNMODES;
+using static GALTETIX.GRAPHICS.GENERATED;
 using System.IO;
 
 namespace GALTETIX.STRUCTS

@@ -244,8 +244,8 @@ namespace Meltenex.VESACVT {
                 print_value(11, "[TOTAL V LINES]", total_v_lines);
 
 
-                // Example: a 14.881 µs period gives 30 - 0.446 = 29.55 percent.
-                ideal_duty_cycle = def_C_PRIME - (def_C_PRIME * h_period_est / 1000);
+                // Example: a 14.881 µs period gives 30 - 4.464 = 25.54 percent.
+                ideal_duty_cycle = def_C_PRIME - (def_M_PRIME * h_period_est / 1000);
                 print_value(12, "[IDEAL DUTY CYCLE]", ideal_duty_cycle);
 
 
@@ -253,7 +253,7 @@ namespace Meltenex.VESACVT {
                 double h_blank_est = ideal_duty_cycle < def_J ? def_J : ideal_duty_cycle;
 
                 // Blanking is rounded down to a multiple of 16 so that each half is whole 8-pixel
-                // cells. Example: 1920 * 29.55 / 70.45 = 805.5 becomes 800.
+                // cells. Example: 1920 * 25.54 / 74.46 = 658.5 becomes 656.
                 h_blank = Math.Floor(total_active_pixels * h_blank_est
                     / (100 - h_blank_est) / (2 * def_CELL_GRAN_RND)) *
                     (2 * def_CELL_GRAN_RND);

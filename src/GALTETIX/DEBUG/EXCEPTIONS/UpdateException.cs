@@ -1,5 +1,4 @@
 using System;
-using GALTETIX.ENUMS.UPDATE;
 
 namespace GALTETIX.DEBUG.EXCEPTIONS
 {

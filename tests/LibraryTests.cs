@@ -1,0 +1,106 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using ElbeLix;
+using STATICS = Meltenex.DRADARIO_S.TCP.STATICS;
+using Meltenex.GenericTCP;
+using Meltenex.VESACVT;
+using Xunit;
+
+namespace GALTETIX.Tests
+{
+    public class LibraryTests
+    {
+        static byte[] Edid() { return File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(typeof(LibraryTests).Assembly.Location), "data", "edid_mtx24.bin")); }
+
+        [Fact]
+        public void VesaEdidParsesTheBaseBlock()
+        {
+            var edid = new VESA_FullEDID();
+            edid.setRawEDID(Edid());
+
+            Assert.True(edid.edidValid);
+            Assert.True(edid.checksumValid);
+            Assert.Equal("MTX", edid.manufacturer);
+            Assert.Equal(0x2401, edid.productCode);
+            Assert.Equal(2015, edid.yearNumber);
+            Assert.Equal(1, edid.numExtensions);
+            Assert.Equal(VESA_FullEDID.EstablishedTimings._720x400_70 | VESA_FullEDID.EstablishedTimings._640x480_60
+                | VESA_FullEDID.EstablishedTimings._800x600_60 | VESA_FullEDID.EstablishedTimings._1024x768_60, edid.establishedTimings);
+            Assert.Equal(new[] { "1280x1024@60", "1680x1050@60", "1920x1080@60" },
+                edid.getStandardTimingCopy().Select(t => t.hResolution + "x" + t._vRes + "@" + t.vFreq));
+            var descriptors = edid.getDetailedTimingListCopy();
+            var timing = descriptors[0];
+            Assert.Equal(new[] { 14850, 1920, 280, 1080, 45 }, new[] { timing.pixelClock, timing.hActive, timing.hBlanking, timing.vActive, timing.vBlanking });
+            Assert.Contains(descriptors, d => d.descriptorType == VESA_FullEDID.DetailedDescriptor.DescriptorType.MONITOR_NAME && d.text.Trim() == "MTX VIEW 24");
+        }
+
+        [Fact]
+        public void CeaEdidGivesVicCodesAndTheirTimings()
+        {
+            var cea = new CEA_FullEDID();
+            cea.setRawEDID(Edid().Skip(128).ToArray());
+
+            Assert.True(cea.checksumValid);
+            Assert.Equal(new[] { 16, 4, 3, 2 }, cea.getVICCodesCopy());
+            Assert.Equal(1280, cea.getDetailedTimingListCopy()[0].hActive);
+            Assert.Equal(new[] { 1920, 1080, 280, 45, 60, 0 }, elbelix_loader.vicID(16));
+            Assert.Equal(new[] { 1440, 480, 276, 22, 60, 1 }, elbelix_loader.vicID(6));
+            Assert.Equal(new[] { 720, 480, 276, 22, 60, 1 }, elbelix_loader.vicID(6, false));
+        }
+
+        [Fact]
+        public void CvtTimingFollowsTheVesaFormula()
+        {
+            var cvt = VESACVT.calculateTiming(1920, 1080, 60, false, false);
+            Assert.Equal(2576, cvt.hTotal);
+            Assert.Equal(1120, cvt.vTotal);
+
+            var reduced = VESACVT.calculateTiming(1920, 1080, 60, false, true);
+            Assert.Equal(2080, reduced.hTotal);
+            Assert.Equal(1111, reduced.vTotal);
+            Assert.Equal(138.65, reduced.pixelClock, 2);
+        }
+
+        [Fact]
+        public void MessagesAreBuiltAndParsed()
+        {
+            var bytes = STATICS.createDRADARIOMessage("update", new List<object> { "display1", 60, "generated" });
+            Assert.Equal("UPDATE|DISPLAY1|60|GENERATED\0", new string(bytes.Select(b => (char)b).ToArray()));
+            Assert.Equal(new[] { "UPDATE", "DISPLAY1", "60", "GENERATED" }, STATICS.parseDRADARIOMessage(bytes));
+            Assert.Equal(new[] { "PING" }, STATICS.parseDRADARIOMessage("ping\0ENUMERATE|DISPLAYS\0"));
+            Assert.Equal("PING\0", new string(STATICS.createDRADARIOMessage("ping", new List<object>()).Select(b => (char)b).ToArray()));
+        }
+
+        [Fact]
+        public void TcpCommunicatorCarriesAMessageEachWayOverLoopback()
+        {
+            var listen = new TCPCommunicator(TCPCommunicator.LISTEN);
+            var client = new TCPCommunicator(TCPCommunicator.CLIENT);
+            try
+            {
+                client.client_awaitConnection("localhost");
+                for (int i = 0; i < 100 && listen.listen_awaitConnection() != 2; i++) Thread.Sleep(50);
+                Assert.True(listen.connectionMade);
+                Assert.True(client.localConnection);
+
+                client.client_writeToStream(STATICS.createDRADARIOMessage("PING", new List<object>()));
+                List<string> received;
+                Assert.True(STATICS.receiveDRADARIOMessage(listen, out received));
+                Assert.Equal(new[] { "PING" }, received);
+
+                listen.listen_writeToStream(STATICS.createDRADARIOMessage("ACK", new List<object>()));
+                var reply = new List<byte>();
+                int n = 0;
+                client.client_readFromStream(reply, ref n);
+                Assert.Equal(new[] { "ACK" }, STATICS.parseDRADARIOMessage(reply));
+            }
+            finally
+            {
+                client.client_closeConnection();
+                listen.listen_closeConnection();
+            }
+        }
+    }
+}
