@@ -559,6 +559,8 @@ namespace GALTETIX
                 InitializeComponent();
                 theControlForm = this;
                 hotkeys_prepareHotkeys();
+                fpgui = new FrontPanelGUI();
+                fpgui.Start();
 
                 nvidiaConnected = WindowsMode.determineIfNvidiaConnected();
 

@@ -15,16 +15,12 @@ namespace GALTETIX
         #region updating
         
         /// <summary>
-        /// CodeBase is a file URI, so GetDirectoryName returns something like "file:\C:\App".
-        /// Removing the first six characters drops "file:\". A result without a drive colon is
-        /// treated as a network share and gets a leading "\\".
+        /// CodeBase is a file URI; its local path gives the program's folder, a drive path or a
+        /// network share alike.
         /// </summary>
         public static String getExecutingPath(String appendSubfolder = "")
         {
-            string p = Path.GetDirectoryName(Assembly.GetExecutingAssembly().CodeBase) + appendSubfolder;
-            p = p.Remove(0, 6);
-            if (!p.Contains(":"))
-                p = @"\\" + p;
+            string p = Path.GetDirectoryName(new Uri(Assembly.GetExecutingAssembly().CodeBase).LocalPath) + appendSubfolder;
             return p;
         }
         #endregion

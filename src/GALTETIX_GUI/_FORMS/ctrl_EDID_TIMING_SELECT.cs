@@ -38,16 +38,16 @@ namespace GALTETIX_GUI._FORMS
     }
     /// <summary>
     /// _ValidDisplayInfo is false only while the controls are being refilled. _OWNER is assigned
-    /// before manageControlsEnabled, which dereferences it, so _SetEnable must not run before the
-    /// first call here.
+    /// before the controls are refilled, since refilling reaches manageControlsEnabled, which
+    /// dereferences it; so _SetEnable must not run before the first call here.
     /// </summary>
     internal void _SetDisplayInfo(frm_VPGGUI.DisplayInfo di, frm_TimingControls timingForm)
     {
       _ValidDisplayInfo = false;
       _TheDisplayInfo = di;
+      _OWNER =  timingForm;
       _ApplyDisplayInfoToControls(di);
       _ValidDisplayInfo = true;
-      _OWNER =  timingForm;
       manageControlsEnabled();
     }
     private void _ApplyDisplayInfoToControls(frm_VPGGUI.DisplayInfo di)

@@ -1,0 +1,137 @@
+using System;
+using System.IO;
+using System.IO.Pipes;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using GALTETIX.AUTH;
+using GALTETIX.DEBUG.EXCEPTIONS;
+using GALTETIX.UPDATE;
+using Ionic.Zip;
+using Xunit;
+
+namespace GALTETIX.Tests
+{
+    public class StartTests
+    {
+        const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        [Fact]
+        public void AuthenticationWithoutADongleIsInvalid()
+        {
+            var form = (ControlForm)FormatterServices.GetUninitializedObject(typeof(ControlForm));
+            typeof(ControlForm).GetMethod("auth_PerformUSBLokAuthroization", Any).Invoke(form, null);
+            var auth = (AUTHENTICATION)typeof(ControlForm).GetField("auth_authentication", Any).GetValue(null);
+            Assert.Equal(AUTHENTICATION.AuthenticationType.INVALID, auth.authType);
+            Assert.Equal("NOKEY", auth.authKey);
+        }
+
+        [Fact]
+        public void LicenseDialogRefusesAWrongPair()
+        {
+            Properties.Settings.Default.SERIALVALID = false;
+            using (var dialog = new frm_licensekey())
+            {
+                ((TextBox)typeof(frm_licensekey).GetField("textBox_email", Any).GetValue(dialog)).Text = "someone@example.com";
+                ((TextBox)typeof(frm_licensekey).GetField("textBox_license", Any).GetValue(dialog)).Text = "0123456789ABCDEF";
+                string refusal = null;
+                var closer = new System.Windows.Forms.Timer { Interval = 300 };
+                closer.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != dialog).ToList())
+                    {
+                        refusal = f.Text;
+                        f.Close();
+                    }
+                };
+                closer.Start();
+                typeof(frm_licensekey).GetMethod("button_verifysave_Click", Any).Invoke(dialog, new object[] { null, EventArgs.Empty });
+                closer.Stop();
+                Assert.Equal("License...", refusal);
+            }
+            Assert.False(Properties.Settings.Default.SERIALVALID);
+        }
+
+        [Fact]
+        public void NvidiaIsAvailableOnlyWhenAnAdapterNamesIt()
+        {
+            string machine = Path.GetTempFileName();
+            try
+            {
+                Environment.SetEnvironmentVariable("SIMULATED_MACHINE", machine);
+                File.WriteAllLines(machine, new[] { @"adapter \\.\DISPLAY1 Simulated Display Adapter A", @"adapter \\.\DISPLAY2 NVIDIA Simulated GPU" });
+                Assert.True(WindowsMode.determineIfNvidiaAvailable(AUTHENTICATION.AuthenticationType.LOCKAVAILABLE));
+                Assert.False(WindowsMode.determineIfNvidiaAvailable(AUTHENTICATION.AuthenticationType.INVALID));
+                File.WriteAllLines(machine, new[] { @"adapter \\.\DISPLAY1 Simulated Display Adapter A" });
+                Assert.False(WindowsMode.determineIfNvidiaAvailable(AUTHENTICATION.AuthenticationType.ADVANCED));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SIMULATED_MACHINE", null);
+                File.Delete(machine);
+            }
+        }
+
+        [Fact]
+        public void RunUpdateExtractsAPackageAndRefusesAnythingElse()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(folder);
+            string programFolder = STATICHELPERS.getExecutingPath();
+            string extracted = Path.Combine(programFolder, "update_test.txt");
+            try
+            {
+                string package = Path.Combine(folder, "fw_17.bin");
+                using (var zip = new ZipFile())
+                {
+                    zip.AddEntry("update_test.txt", "new content");
+                    zip.Save(package);
+                }
+                AvailableUpdates.runUpdate(package);
+                Assert.Equal("new content", File.ReadAllText(extracted));
+
+                string notAPackage = Path.Combine(folder, "fw_18.bin");
+                File.WriteAllText(notAPackage, "plain text");
+                Assert.Throws<NoUpdatesException>(() => AvailableUpdates.runUpdate(notAPackage));
+                Assert.Throws<NoUpdatesException>(() => AvailableUpdates.runUpdate("FW_19.BIN"));
+            }
+            finally
+            {
+                File.Delete(extracted);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void NamedPipeServerHandsRepliesToNVidiaHandle()
+        {
+            var server = new NamedPipeServer("\\\\.\\pipe\\GaltetixTestPipe", 0);
+            server.Start();
+            try
+            {
+                using (var client = new NamedPipeClientStream(".", "GaltetixTestPipe", PipeDirection.Out))
+                {
+                    client.Connect(5000);
+                    var message = typeof(NVidiaHandle).GetField("displayForcePipe_message", Any);
+                    byte[] text = Encoding.ASCII.GetBytes("ACK\n");
+                    client.Write(text, 0, text.Length);
+                    for (int i = 0; i < 50 && (string)message.GetValue(null) != "ACK"; i++) Thread.Sleep(100);
+                    Assert.Equal("ACK", message.GetValue(null));
+
+                    byte[] edid = Encoding.ASCII.GetBytes("EDID:00FFFFFF3A\n");
+                    client.Write(edid, 0, edid.Length);
+                    for (int i = 0; i < 50 && (string)message.GetValue(null) != "EDID"; i++) Thread.Sleep(100);
+                    Assert.Equal("EDID", message.GetValue(null));
+                    Assert.Equal(new byte[] { 0x00, 0xFF, 0xFF, 0xFF, 0x3A }, NVidiaHandle.msg_EDID);
+                }
+            }
+            finally
+            {
+                server.StopServer();
+            }
+        }
+    }
+}
