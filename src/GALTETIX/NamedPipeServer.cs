@@ -23,20 +23,8 @@ namespace GALTETIX
 
         public class Client
         {
-            public SafeHandle handle;
+            public IDisposable handle;
             public Stream stream;
-        }
-
-        public abstract class SafeHandle : IDisposable
-        {
-            public abstract void Dispose();
-        }
-
-        private class PipeHandle : SafeHandle
-        {
-            private readonly NamedPipeServerStream pipe;
-            public PipeHandle(NamedPipeServerStream pipe) { this.pipe = pipe; }
-            public override void Dispose() { pipe.Dispose(); }
         }
 
         /// <summary>
@@ -78,7 +66,7 @@ namespace GALTETIX
             try
             {
                 pipe.WaitForConnection();
-                clientse = new Client { handle = new PipeHandle(pipe), stream = pipe };
+                clientse = new Client { handle = pipe, stream = pipe };
                 if (mode != 0) return;
 
                 StreamReader reader = new StreamReader(pipe, Encoding.ASCII);
