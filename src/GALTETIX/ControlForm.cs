@@ -1006,7 +1006,6 @@ namespace GALTETIX
 
                 int totalMatches = deviceMatches.Count;
 
-                disps_displayInformationList[i].supportedTimings = new List<WindowsMode.DeviceMode>(devModesList);
                 //Populate at least one mode
                 if (devModesList.Count == 0)
                 {
@@ -1018,6 +1017,8 @@ namespace GALTETIX
                     devModesList.Add(defaultMode);
                     preferredMode = defaultMode;
                 }
+                disps_displayInformationList[i].supportedTimings = new List<WindowsMode.DeviceMode>(devModesList);
+                disps_displayInformationList[i].preferredTiming = preferredMode;
 
             }
         }
@@ -1031,7 +1032,7 @@ namespace GALTETIX
 
                 foreach (Screen screen in System.Windows.Forms.Screen.AllScreens) 
                 {
-                    if (dradarioName.Split(' ').Last().Contains(screen.DeviceName.Split('\\').Last())) 
+                    if (screen.DeviceName == Screen.FromPoint(RealScreen.AllScreens.First(mon => mon.DeviceName.Substring(4) == dradarioName.Substring(3)).MonitorArea.Location).DeviceName) // the screen showing this display's monitor
                     {
                         displayInformation.theScreen = screen;
                         displayInformation.displayForm.setScreen(displayInformation.theScreen);

@@ -255,7 +255,8 @@ namespace GALTETIX
             public DeviceModeStrings(DeviceMode dm, int i = -1)
             {
                 this.index = i;
-                this.deviceName = dm.dmDeviceName.ToString();
+                // Under Mono the mode comes back without its device name (null), hence the concatenation.
+                this.deviceName = "" + dm.dmDeviceName;
                 this.bitsPerPixel = dm.dmBitsPerPel.ToString();
                 this.width = dm.dmPelsWidth.ToString();
                 this.height = dm.dmPelsHeight.ToString();

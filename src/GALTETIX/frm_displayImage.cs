@@ -52,8 +52,9 @@ namespace GALTETIX
             {
                 InitializeComponent();
                 theDisplayInfo = di;
-                
-                
+                // The handle belongs to the creating (UI) thread, so that InvokeRequired is true on
+                // the command threads and their calls run where the window is painted.
+                this.CreateHandle();
             }
             catch { }
             // Key presses on the pattern window are handed to the control form, so the operator
@@ -202,9 +203,9 @@ namespace GALTETIX
             RealScreen.DisplayInfoCollection monitors = RealScreen.AllScreens;
             foreach (RealScreen.DisplayEnumeration mon in monitors)
             {
-                // Looks up the screen by device name to get its current area, so a mode change is
-                // followed. setScreen must have been called first, or theScreen is null here.
-                if (this.theScreen.DeviceName == mon.DeviceName)
+                // Looks up the monitor by the display's Windows name to get its current area, so a
+                // mode change is followed.
+                if (mon.DeviceName.Substring(4) == this.theDisplayInfo.wind_screenName.Substring(3)) // trim off preceding "\\.\"
                 {
                     
                     this.Location = mon.MonitorArea.Location;
@@ -218,6 +219,8 @@ namespace GALTETIX
         }
         private void setImage(FileInfo fi, Boolean retried = false)
         {
+            // Image.FromFile needs the platform's separator, e.g. BITMAPS\x.bmp as BITMAPS/x.bmp.
+            fi = new FileInfo(fi.ToString().Replace('\\', Path.DirectorySeparatorChar));
             this.Invalidate();
             this.pb_image.Invalidate();
             try
@@ -263,7 +266,7 @@ namespace GALTETIX
             RealScreen.DisplayInfoCollection monitors = RealScreen.AllScreens;
             foreach (RealScreen.DisplayEnumeration mon in monitors)
             {
-                if (this.theScreen.DeviceName == mon.DeviceName)
+                if (mon.DeviceName.Substring(4) == this.theDisplayInfo.wind_screenName.Substring(3)) // trim off preceding "\\.\"
                 {
                     setFormSize(mon.MonitorArea.Width, mon.MonitorArea.Height, mon.refreshRate);
                 }

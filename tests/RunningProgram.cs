@@ -1,0 +1,98 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Threading;
+using Meltenex.GenericTCP;
+using STATICS = Meltenex.DRADARIO_S.TCP.STATICS;
+
+namespace GALTETIX.Tests
+{
+    /// <summary>
+    /// The whole program as a child process (mono GALTETIX.exe DEBUG_DISABLEAUTHENTICATION true)
+    /// in its build folder, on the simulated machine, talked to over TCP as a client would. The
+    /// test connects before the program's own GUI does, so the program serves the test.
+    /// </summary>
+    public sealed class RunningProgram : IDisposable
+    {
+        public static readonly string Folder = Path.GetFullPath(Path.Combine(
+            Path.GetDirectoryName(typeof(RunningProgram).Assembly.Location), "..", "..", "..", "..", "src", "bin", "Debug", "net48"));
+
+        private readonly Process process;
+        private readonly TCPCommunicator client = new TCPCommunicator(TCPCommunicator.CLIENT);
+        private readonly List<byte> received = new List<byte>();
+
+        public RunningProgram(string machine = null)
+        {
+            File.Delete(StateFile(machine));
+            var start = new ProcessStartInfo("mono", "GALTETIX.exe DEBUG_DISABLEAUTHENTICATION true")
+            {
+                WorkingDirectory = Folder,
+                UseShellExecute = false,
+            };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Folder, "registry");
+            if (machine != null) start.EnvironmentVariables["SIMULATED_MACHINE"] = machine;
+            process = Process.Start(start);
+            for (int i = 0; i < 200 && !client.connectionMade; i++)
+            {
+                try { client.client_awaitConnection("localhost"); }
+                catch { Thread.Sleep(100); }
+            }
+            Expect("ACK", Request("PING"));
+        }
+
+        public static string StateFile(string machine)
+        {
+            return Path.Combine(Folder, (machine ?? "machine.txt") + ".state");
+        }
+
+        /// <summary>
+        /// Every message up to and including the ACK or NACK.
+        /// </summary>
+        public List<List<string>> Request(string command, params object[] parameters)
+        {
+            client.client_writeToStream(STATICS.createDRADARIOMessage(command, new List<object>(parameters)));
+            var replies = new List<List<string>>();
+            while (true)
+            {
+                List<string> reply = Await();
+                replies.Add(reply);
+                if (reply[0] == "ACK" || reply[0] == "NACK") return replies;
+            }
+        }
+
+        public List<string> Await()
+        {
+            DateTime giveUp = DateTime.Now.AddSeconds(60);
+            while (!received.Contains(0))
+            {
+                if (DateTime.Now > giveUp || process.HasExited) throw new TimeoutException("no reply");
+                int count = 0;
+                client.client_readFromStream(received, ref count);
+            }
+            int end = received.IndexOf(0);
+            List<string> message = STATICS.parseDRADARIOMessage(received.GetRange(0, end + 1));
+            received.RemoveRange(0, end + 1);
+            return message;
+        }
+
+        public void Send(List<byte> bytes)
+        {
+            client.client_writeToStream(bytes);
+        }
+
+        public static List<List<string>> Expect(string reply, List<List<string>> replies)
+        {
+            if (replies[replies.Count - 1][0] != reply)
+                throw new Xunit.Sdk.XunitException("expected " + reply + ", got " + string.Join("|", replies[replies.Count - 1]));
+            return replies;
+        }
+
+        public void Dispose()
+        {
+            try { client.client_closeConnection(); } catch { }
+            try { if (!process.HasExited) process.Kill(); process.WaitForExit(5000); } catch { }
+        }
+    }
+}
