@@ -22,7 +22,10 @@ namespace GALTETIX.Tests
         private readonly TCPCommunicator client = new TCPCommunicator(TCPCommunicator.CLIENT);
         private readonly List<byte> received = new List<byte>();
 
-        public RunningProgram(string machine = null)
+        /// <summary>
+        /// connect false leaves the connection to another client, such as the GUI's own code.
+        /// </summary>
+        public RunningProgram(string machine = null, bool connect = true)
         {
             File.Delete(StateFile(machine));
             var start = new ProcessStartInfo("mono", "GALTETIX.exe DEBUG_DISABLEAUTHENTICATION true")
@@ -34,6 +37,7 @@ namespace GALTETIX.Tests
             start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Folder, "registry");
             if (machine != null) start.EnvironmentVariables["SIMULATED_MACHINE"] = machine;
             process = Process.Start(start);
+            if (!connect) return;
             for (int i = 0; i < 200 && !client.connectionMade; i++)
             {
                 try { client.client_awaitConnection("localhost"); }

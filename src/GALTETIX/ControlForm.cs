@@ -145,7 +145,6 @@ namespace GALTETIX
                 Thread.Sleep(100);
             }
             message = new List<string>(readMessage);
-            messageAvailable = false;
             return true;
         }
 
@@ -244,6 +243,8 @@ namespace GALTETIX
 
                 while (!tcp_connectionDropped())
                 {
+                    // The stream is left to the command being executed (SYNCHRONIZE reads its file from it).
+                    while (messageAvailable) Thread.Sleep(10);
                     if (STATICS.receiveDRADARIOMessage(tcp_networkCommunicator, out tcp_receivedMessage))
                     {
                         messageAvailable = true;
@@ -1552,6 +1553,7 @@ namespace GALTETIX
                                 remote_sendNACK();
                                 break;
                         }
+                        messageAvailable = false;
                     }
                 }
             }
