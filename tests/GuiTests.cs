@@ -44,7 +44,7 @@ namespace GALTETIX.Tests
         [Fact]
         public void GuiLoadsTheDisplaysAndAppliesATimingAndPattern()
         {
-            using (new RunningProgram(connect: false))
+            using (new RunningProgram(null, connect: false))
             using (var gui = ConnectedGui())
             {
                 var displays = Field<List<frm_VPGGUI.DisplayInfo>>(gui, "_displays");
@@ -84,7 +84,7 @@ namespace GALTETIX.Tests
             var landed = new List<string>();
             try
             {
-                using (new RunningProgram(connect: false))
+                using (new RunningProgram(null, connect: false))
                 using (var gui = ConnectedGui())
                 {
                     Environment.CurrentDirectory = RunningProgram.Folder;

@@ -22,10 +22,12 @@ namespace GALTETIX.Tests
         private readonly TCPCommunicator client = new TCPCommunicator(TCPCommunicator.CLIENT);
         private readonly List<byte> received = new List<byte>();
 
+        public RunningProgram() : this(null) { }
+
         /// <summary>
         /// connect false leaves the connection to another client, such as the GUI's own code.
         /// </summary>
-        public RunningProgram(string machine = null, bool connect = true)
+        internal RunningProgram(string machine, bool connect = true)
         {
             File.Delete(StateFile(machine));
             var start = new ProcessStartInfo("mono", "GALTETIX.exe DEBUG_DISABLEAUTHENTICATION true")

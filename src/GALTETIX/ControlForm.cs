@@ -958,6 +958,8 @@ namespace GALTETIX
             for (int i = 0; i < disps_displayInformationList.Count; i++) 
             {
                 List<byte> edidToProcess = WindowsMode.rawEDIDs[i];
+                for (int block = 0; block + 128 <= edidToProcess.Count; block += 128)
+                    disps_displayInformationList[i].nvid_EDID.Add(edidToProcess.GetRange(block, 128).ToArray());
                 VESA_FullEDID fullEDID = new VESA_FullEDID();
                 fullEDID.setRawEDID(edidToProcess);
 
@@ -1530,8 +1532,10 @@ namespace GALTETIX
                             case "SYSTEM":
                                 try
                                 {
-                                    cmd_SYSTEM(commandArgs);
-                                    remote_sendACK();
+                                    if (cmd_SYSTEM(commandArgs))
+                                        remote_sendACK();
+                                    else
+                                        remote_sendNACK();
                                 }
                                 catch
                                 {
@@ -2341,7 +2345,7 @@ namespace GALTETIX
         {
             String baseFolder = Path.GetFullPath(Directory.GetCurrentDirectory())
                 .TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            String fullPath = Path.GetFullPath(fileName);
+            String fullPath = Path.GetFullPath(fileName.Replace('\\', Path.DirectorySeparatorChar));
             return fullPath.StartsWith(baseFolder, StringComparison.OrdinalIgnoreCase);
         }
 
@@ -2430,6 +2434,9 @@ namespace GALTETIX
                         break;
                     case 'd':
                         suppressDetailsPane = !suppressDetailsPane;
+                        break;
+                    case 'I':
+                        init_AllDisplays();
                         break;
                 }
             }

@@ -139,7 +139,9 @@ namespace GALTETIX.STRUCTS
         /// </summary>
         public void clear()
         {
-            if (displayForm != null && displayForm.InvokeRequired)
+            // A form already disposed (init_AllDisplays disposes the old ones) has no thread to
+            // marshal to; under Mono InvokeRequired would still be true for it.
+            if (displayForm != null && !displayForm.IsDisposed && displayForm.InvokeRequired)
             {
                 displayForm.Invoke(new Action(clear));
             }
@@ -245,6 +247,7 @@ namespace GALTETIX.STRUCTS
             forceStructure_current.BPP = bpp;
 
             forceStructure_update = forceStructure_current;
+            forceMode_update = forceMode_current;
         }
 
 
@@ -1416,8 +1419,7 @@ namespace GALTETIX.STRUCTS
 
         internal void updateFrontPanelGUI(Boolean disabled = false)
         {
-
-            
+            updateMenuItem(disabled);
         }
 
 
