@@ -23,7 +23,7 @@ namespace GALTETIX.Tests
 
                 var supported = RunningProgram.Expect("ACK", program.Request("ENUMERATE", "SUPPORTED", "1"))[0];
                 var timings = Enumerable.Range(0, (supported.Count - 1) / 6).Select(i => string.Join(" ", supported.Skip(2 + i * 6).Take(4))).ToList();
-                Assert.Equal(new[] { "640 480 60 32", "800 600 60 32", "1024 768 60 32", "1280 1024 60 32", "1680 1050 60 32", "1920 1080 60 32" }, timings);
+                Assert.Equal(new[] { "720 400 70 32", "640 480 60 32", "800 600 60 32", "1024 768 60 32", "1280 1024 60 32", "1680 1050 60 32", "1920 1080 60 32" }, timings);
                 Assert.Contains("1152|864|60|32", string.Join("|", RunningProgram.Expect("ACK", program.Request("ENUMERATE", "SUPPORTED", "2"))[0]));
             }
         }

@@ -50,7 +50,7 @@ namespace GALTETIX.Tests
                 var displays = Field<List<frm_VPGGUI.DisplayInfo>>(gui, "_displays");
                 Assert.Equal(new[] { "1: MTX VIEW 24", "2: MTX VIEW 22" }, displays.Select(d => d.name.Trim()));
                 var first = displays[0];
-                Assert.Equal(6, first.supported_32.Count);
+                Assert.Equal(7, first.supported_32.Count);
                 Assert.Empty(first.supported_16);
                 Assert.Equal("1920x1080 @60hz 32bpp", first.currentSupportedTiming.ToString());
 

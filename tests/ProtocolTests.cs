@@ -65,7 +65,7 @@ namespace GALTETIX.Tests
             Refused("VERSION");
             Refused("PROJECT", "SHOW.BIN");
             Ok("AUDIO", "ENABLE");
-            Assert.Equal(new[] { "STATUS", "LOCKAVAILABLE", "FALSE" }, Ok("STATUS"));
+            Assert.Equal(new[] { "STATUS", "LOCKAVAILABLE", "TRUE" }, Ok("STATUS"));
         }
 
         [Fact]
@@ -182,7 +182,7 @@ namespace GALTETIX.Tests
                 var displays = Ok("ENUMERATE", "DISPLAYS");
                 int second = displays.FindIndex(v => v.StartsWith("2: "));
                 Assert.Equal(new[] { "TRUE", "WINDOWS", "WINDOWS", "1280", "1024", "60", "32", "BITMAP", "BITMAPS\\UPDATE.BMP", "FALSE" }, displays.Skip(2).Take(10));
-                Assert.Equal(new[] { "TRUE", "WINDOWS", "WINDOWS", "1680", "1050", "60", "32", "VIDEO", "VIDEOS\\CLIP.AVI" }, displays.Skip(second + 1).Take(9));
+                Assert.Equal(new[] { "TRUE", "NVIDIA", "NVIDIA", "640", "480", "60", "32", "PROGRESSIVE", "AUTO", "VIDEO", "VIDEOS\\CLIP.AVI" }, displays.Skip(second + 1).Take(11));
                 Ok("UPDATE", "1", "GENERATED", "DETAILS");
                 Ok("FORCE");
                 Assert.Equal("GENERATED", Ok("ENUMERATE", "DISPLAYS")[9]);

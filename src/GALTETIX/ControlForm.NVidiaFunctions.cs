@@ -596,7 +596,7 @@ namespace GALTETIX
             catch (Exception e)
             {
                 GALTETIX.DEBUG.ELog.SaveException(e, "Error enumerating displays");
-                if (e.Message == "RE-INIT-Complete")
+                if (e.Message == "RE-INIT-COMPLETE")
                     return false;
                 NvidiaPipeMutex.ReleaseMutex();
                 return false;
@@ -723,6 +723,8 @@ namespace GALTETIX
                 reqRes.dmDisplayFrequency = (int)70;
                 reqRes.dmBitsPerPel = (int)32;
                 reqRes.dmDisplayFlags = 0;
+
+                addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
             }
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._720x400_88))
             {

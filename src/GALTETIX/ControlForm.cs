@@ -573,7 +573,8 @@ namespace GALTETIX
 
                 
 
-                NVidiaHandle.pipesReady = true;
+                NVidiaHandle.pipesReady = !nvidiaConnected;
+                if (nvidiaConnected) bw_DisplayForcePipe.RunWorkerAsync();
                 if (DEBUGMESSAGES) MessageBox.Show("DEBUG MESSAGE Beginning TCP Communication");
                 bw_TCPCommunicator.RunWorkerAsync();
 
@@ -796,6 +797,7 @@ namespace GALTETIX
                 } while (resetRequired);
 
                 if (DEBUGMESSAGES) MessageBox.Show("DEBUG MESSAGE begin nvidia init");
+                if (nvidiaConnected) init_nvidiaInit();
                 
                 if (DEBUGMESSAGES) MessageBox.Show("DEBUG MESSAGE begin audio init");
 
@@ -889,7 +891,7 @@ namespace GALTETIX
 
         static void nvidia_enumerateDisplays()
         {
-
+            NVidiaHandle.enumDisplays_EDID();
         }
 
         static void init_windowsInit() 

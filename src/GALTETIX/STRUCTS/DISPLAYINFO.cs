@@ -37,7 +37,7 @@ namespace GALTETIX.STRUCTS
         public string nvid_name = "";
         public Boolean nvid_initialized = false;
         public Boolean nvid_attached;
-        public string nvid_theHandle;
+        public string nvid_theHandle = "";
         public string nvid_displayMask;
         public string nvid_gpuHandle;
         public Boolean wind_initialized = false;
