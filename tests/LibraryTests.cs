@@ -64,6 +64,14 @@ namespace GALTETIX.Tests
         }
 
         [Fact]
+        public void LcdPacketCrcIsTheX25Crc()
+        {
+            byte[] check = System.Text.Encoding.ASCII.GetBytes("123456789");
+            Assert.Equal(0x906Eu, TestFrontPanel._DRADARIO2200_LCDControl.CalculateCRC(check, 0, 9) & 0xFFFF);
+            Assert.Equal(0x906Eu, TestFrontPanel._DRADARIO2200_LCDControl.CalculateCRC(new byte[] { 0, 0x31, 0x32, 0x33, 0x34, 0x35, 0x36, 0x37, 0x38, 0x39 }, 1, 10) & 0xFFFF);
+        }
+
+        [Fact]
         public void MessagesAreBuiltAndParsed()
         {
             var bytes = STATICS.createDRADARIOMessage("update", new List<object> { "display1", 60, "generated" });

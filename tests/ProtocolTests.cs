@@ -202,6 +202,7 @@ namespace GALTETIX.Tests
             Ok("SYSTEM", "DELETE");
             Assert.False(File.Exists(custom));
             Refused("SYSTEM", "UPDATE", "FW_9.BIN");
+            Assert.Contains("No update packages were found connected to the system (FW_9.BIN)", File.ReadAllText(Path.Combine(RunningProgram.Folder, "_DEBUG", "ERROR.VPLOG")));
             Refused("SYSTEM", "BOGUS");
         }
     }

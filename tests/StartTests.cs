@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
 using System.Linq;
@@ -18,6 +19,35 @@ namespace GALTETIX.Tests
     public class StartTests
     {
         const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+
+        /// <summary>
+        /// Started as the README says, without a dongle: the refusal, and no control panel.
+        /// </summary>
+        [Fact]
+        public void StartWithoutADongleIsRefused()
+        {
+            var start = new ProcessStartInfo("mono", "GALTETIX.exe") { WorkingDirectory = RunningProgram.Folder, UseShellExecute = false, RedirectStandardOutput = true };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            using (var program = Process.Start(start))
+            {
+                string windows = "";
+                for (int i = 0; i < 60 && !windows.Contains("Meltenex Authentication Error"); i++)
+                {
+                    Thread.Sleep(500);
+                    var list = Process.Start(new ProcessStartInfo("xwininfo", "-root -children") { UseShellExecute = false, RedirectStandardOutput = true });
+                    windows = list.StandardOutput.ReadToEnd();
+                }
+                try
+                {
+                    Assert.Contains("\"Meltenex Authentication Error\"", windows);
+                    Assert.DoesNotContain("DRADARIO-S Control Panel", windows);
+                }
+                finally
+                {
+                    program.Kill();
+                }
+            }
+        }
 
         [Fact]
         public void AuthenticationWithoutADongleIsInvalid()
