@@ -32,13 +32,18 @@ namespace GALTETIX.Tests
         }
 
         /// <summary>
-        /// How many pattern windows are on screen.
+        /// How many windows of that title are on screen.
         /// </summary>
-        static int ShownPatterns()
+        static int Shown(string title)
         {
             Thread.Sleep(500);
-            return Run("xwininfo", "-root -children").Split('\n').Where(l => l.Contains("\"DRADARIO Pattern\""))
+            return Run("xwininfo", "-root -children").Split('\n').Where(l => l.Contains("\"" + title + "\""))
                 .Count(l => Run("xwininfo", "-id " + l.Trim().Split(' ')[0]).Contains("IsViewable"));
+        }
+
+        static int ShownPatterns()
+        {
+            return Shown("DRADARIO Pattern");
         }
 
         static string Run(string file, string arguments)
@@ -73,6 +78,9 @@ namespace GALTETIX.Tests
         {
             ShowFirstDisplay();
             Assert.Equal(1, ShownPatterns());
+            Assert.NotEqual(0, Shown("DRADARIO Details"));
+            for (int i = 0; i < 20 && Shown("DRADARIO Details") > 0; i++) { }
+            Assert.Equal(0, Shown("DRADARIO Details"));
             Ok("HOTKEY", "HIDE");
             Assert.Equal(0, ShownPatterns());
             Ok("HOTKEY", "SHOW");
