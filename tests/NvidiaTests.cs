@@ -23,8 +23,7 @@ namespace GALTETIX.Tests
                 Assert.Contains("1280|720|60|32", string.Join("|", RunningProgram.Expect("ACK", program.Request("ENUMERATE", "SUPPORTED", "2"))[0]));
 
                 string edid = RunningProgram.Expect("ACK", program.Request("ENUMERATE", "EDID", displays[second]))[0][1];
-                byte[] registry = Convert.FromBase64String(File.ReadAllText(Directory.GetFiles(Path.Combine(RunningProgram.Folder, "registry"), "values.xml", SearchOption.AllDirectories)
-                    .First(f => f.Contains("mtx2201"))).Split('>')[2].Split('<')[0]);
+                byte[] registry = RunningProgram.RegistryEdid("mtx2201");
                 Assert.Equal(256, registry.Length);
                 Assert.Equal(BitConverter.ToString(registry), edid);
 

@@ -124,8 +124,7 @@ namespace GALTETIX.Tests
             Assert.Equal(new[] { "FILES" }, Ok("ENUMERATE", "FILES", "VIDEOS"));
 
             string edid = Ok("ENUMERATE", "EDID", displays[1])[1];
-            byte[] registry = Convert.FromBase64String(File.ReadAllText(Directory.GetFiles(Path.Combine(RunningProgram.Folder, "registry"), "values.xml", SearchOption.AllDirectories)
-                .First(f => f.Contains("mtx2401"))).Split('>')[2].Split('<')[0]);
+            byte[] registry = RunningProgram.RegistryEdid("mtx2401");
             Assert.Equal(BitConverter.ToString(registry), edid);
 
             Assert.Equal(new[] { "UPDATES" }, Ok("ENUMERATE", "UPDATES"));

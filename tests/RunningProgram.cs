@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Meltenex.GenericTCP;
 using STATICS = Meltenex.DRADARIO_S.TCP.STATICS;
@@ -46,6 +47,15 @@ namespace GALTETIX.Tests
                 catch { Thread.Sleep(100); }
             }
             Expect("ACK", Request("PING"));
+        }
+
+        /// <summary>
+        /// The EDID the simulated registry holds for a monitor, e.g. "mtx2401".
+        /// </summary>
+        public static byte[] RegistryEdid(string monitor)
+        {
+            string values = Directory.GetFiles(Path.Combine(Folder, "registry"), "values.xml", SearchOption.AllDirectories).First(f => f.Contains(monitor));
+            return Convert.FromBase64String(File.ReadAllText(values).Split('>')[2].Split('<')[0]);
         }
 
         public static string StateFile(string machine)
