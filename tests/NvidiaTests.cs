@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Xunit;
 
 namespace GALTETIX.Tests
@@ -11,6 +12,21 @@ namespace GALTETIX.Tests
     /// </summary>
     public class NvidiaTests
     {
+        /// <summary>
+        /// The width of the shown pattern window whose left edge is at x.
+        /// </summary>
+        static int PatternWidthAt(int x)
+        {
+            Thread.Sleep(1000);
+            foreach (string line in RunningProgram.Run("xwininfo", "-root -children").Split('\n').Where(l => l.Contains("\"DRADARIO Pattern\"")))
+            {
+                string[] info = RunningProgram.Run("xwininfo", "-id " + line.Trim().Split(' ')[0]).Split('\n').Select(l => l.Trim()).ToArray();
+                if (info.Contains("Map State: IsViewable") && info.Contains("Absolute upper-left X:  " + x))
+                    return int.Parse(info.First(l => l.StartsWith("Width: ")).Substring(7));
+            }
+            return 0;
+        }
+
         [Fact]
         public void TheNvidiaDisplayIsEnumeratedAndForcedThroughTheHelper()
         {
@@ -27,10 +43,23 @@ namespace GALTETIX.Tests
                 Assert.Equal(256, registry.Length);
                 Assert.Equal(BitConverter.ToString(registry), edid);
 
+                // Display 1 is forced through the Windows path, then display 2 through the helper:
+                // each keeps its own mode.
+                RunningProgram.Expect("ACK", program.Request("UPDATE", "1", "ENABLED", "TRUE"));
+                RunningProgram.Expect("ACK", program.Request("UPDATE", "1", "EDID", 1280, 1024, 60, 32));
                 RunningProgram.Expect("ACK", program.Request("UPDATE", "2", "ENABLED", "TRUE"));
+                RunningProgram.Expect("ACK", program.Request("UPDATE", "2", "DEFINED", 1280, 720, 60, 32, "PROGRESSIVE", "CVT"));
+                RunningProgram.Expect("ACK", program.Request("FORCE"));
+                Assert.Contains(@"current \\.\DISPLAY1 1280 1024 60 32", File.ReadAllLines(RunningProgram.StateFile(null)));
+                Assert.Contains(@"current \\.\DISPLAY2 1280 720 60 32", File.ReadAllLines(RunningProgram.StateFile(null)));
+                // Mono's X window for a form is a few pixels narrower than the form.
+                Assert.InRange(PatternWidthAt(0), 1270, 1280);
+                RunningProgram.Expect("ACK", program.Request("UPDATE", "1", "ENABLED", "FALSE"));
+
                 RunningProgram.Expect("ACK", program.Request("UPDATE", "2", "DEFINED", 1280, 1024, 60, 32, "PROGRESSIVE", "CVT"));
                 RunningProgram.Expect("ACK", program.Request("FORCE"));
                 Assert.Contains(@"current \\.\DISPLAY2 1280 1024 60 32", File.ReadAllLines(RunningProgram.StateFile(null)));
+                Assert.Contains(@"current \\.\DISPLAY1 1280 1024 60 32", File.ReadAllLines(RunningProgram.StateFile(null)));
 
                 RunningProgram.Expect("ACK", program.Request("UPDATE", "2", "DEFINED", 1024, 768, 60, 32, "PROGRESSIVE", "CUSTOM",
                     1024, 0, 24, 136, 1344, 1, 768, 0, 3, 6, 806, 1, 65, 60000));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -37,21 +36,13 @@ namespace GALTETIX.Tests
         static int Shown(string title)
         {
             Thread.Sleep(500);
-            return Run("xwininfo", "-root -children").Split('\n').Where(l => l.Contains("\"" + title + "\""))
-                .Count(l => Run("xwininfo", "-id " + l.Trim().Split(' ')[0]).Contains("IsViewable"));
+            return RunningProgram.Run("xwininfo", "-root -children").Split('\n').Where(l => l.Contains("\"" + title + "\""))
+                .Count(l => RunningProgram.Run("xwininfo", "-id " + l.Trim().Split(' ')[0]).Contains("IsViewable"));
         }
 
         static int ShownPatterns()
         {
             return Shown("DRADARIO Pattern");
-        }
-
-        static string Run(string file, string arguments)
-        {
-            var p = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true });
-            string output = p.StandardOutput.ReadToEnd();
-            p.WaitForExit();
-            return output;
         }
 
         void ShowFirstDisplay()

@@ -58,6 +58,17 @@ namespace GALTETIX.Tests
             return Convert.FromBase64String(File.ReadAllText(values).Split('>')[2].Split('<')[0]);
         }
 
+        /// <summary>
+        /// What a command such as xwininfo prints.
+        /// </summary>
+        public static string Run(string file, string arguments)
+        {
+            var p = Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+            string output = p.StandardOutput.ReadToEnd();
+            p.WaitForExit();
+            return output;
+        }
+
         public static string StateFile(string machine)
         {
             return Path.Combine(Folder, (machine ?? "machine.txt") + ".state");

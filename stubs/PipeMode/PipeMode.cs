@@ -79,10 +79,16 @@ namespace PipeMode
             }
         }
 
-        static void Save()
+        /// <summary>
+        /// Writes the forced display's line; the others stay as the state file holds them now,
+        /// for the display stand-in may have changed them since this helper started.
+        /// </summary>
+        static void Save(Adapter forced)
         {
-            File.WriteAllLines(machinePath + ".state", adapters.Select(a =>
-                "current " + a.Name + " " + string.Join(" ", a.Current.Take(4)) + (a.Current[4] == 1 ? " i" : "")));
+            string state = machinePath + ".state";
+            var lines = (File.Exists(state) ? File.ReadAllLines(state) : new string[0]).Where(l => l.Split(' ').ElementAtOrDefault(1) != forced.Name).ToList();
+            lines.Add("current " + forced.Name + " " + string.Join(" ", forced.Current.Take(4)) + (forced.Current[4] == 1 ? " i" : ""));
+            File.WriteAllLines(state, lines);
         }
 
         static IEnumerable<Adapter> Displays()
@@ -146,14 +152,14 @@ namespace PipeMode
                     if (listed == null)
                         return "MODE NOT SUPPORTED: " + wanted[0] + "x" + wanted[1] + "@" + wanted[2];
                     byHandle.Current = listed;
-                    Save();
+                    Save(byHandle);
                     return "ACK";
                 case "TIMING":
                     if (byHandle == null) return "ERROR: NO SUCH DISPLAY";
                     int hVisible = int.Parse(words[10]), vVisible = int.Parse(words[16]), refresh1k = int.Parse(words[23]);
                     if (hVisible <= 0 || vVisible <= 0 || refresh1k <= 0) return "INVALID TIMING";
                     byHandle.Current = new[] { hVisible, vVisible, (refresh1k + 500) / 1000, int.Parse(words[7]), words[8] == "1" ? 1 : 0 };
-                    Save();
+                    Save(byHandle);
                     return "ACK";
                 case "ENUM_NV_TIMING":
                     if (byHandle == null) return "ERROR: NO SUCH DISPLAY";
