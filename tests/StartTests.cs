@@ -8,6 +8,7 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using GALTETIX.AUTH;
 using GALTETIX.DEBUG.EXCEPTIONS;
 using GALTETIX.UPDATE;
@@ -21,13 +22,17 @@ namespace GALTETIX.Tests
         const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
 
         /// <summary>
-        /// Started as the README says, without a dongle: the refusal, and no control panel.
+        /// Started as the README says, without a dongle: the refusal, and no control panel. The
+        /// settings it saves (in a user folder of its own here) still give the next start, and its
+        /// Help > About, the defaults of those it did not set.
         /// </summary>
         [Fact]
         public void StartWithoutADongleIsRefused()
         {
+            string user = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             var start = new ProcessStartInfo("mono", "GALTETIX.exe") { WorkingDirectory = RunningProgram.Folder, UseShellExecute = false, RedirectStandardOutput = true };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            start.EnvironmentVariables["XDG_DATA_HOME"] = user;
             using (var program = Process.Start(start))
             {
                 string windows = "";
@@ -46,6 +51,21 @@ namespace GALTETIX.Tests
                 {
                     program.Kill();
                 }
+            }
+            try
+            {
+                // What the next start reads: the value saved, else the one in the program's config.
+                string saved = Directory.GetFiles(user, "user.config", SearchOption.AllDirectories).Single();
+                Func<string, string> setting = name => new[] { saved, Path.Combine(RunningProgram.Folder, "GALTETIX.exe.config") }
+                    .SelectMany(f => XDocument.Load(f).Descendants("setting")).First(e => (string)e.Attribute("name") == name).Element("value").Value;
+                Assert.Equal("DRADARIO-S100", setting("Name"));
+                Assert.Equal("v1.5", setting("Version"));
+                Assert.Equal("Video Pattern Generation Software", setting("Description"));
+                Assert.Equal("False", setting("SERIALVALID"));
+            }
+            finally
+            {
+                Directory.Delete(user, true);
             }
         }
 
