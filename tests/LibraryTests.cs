@@ -72,6 +72,13 @@ namespace GALTETIX.Tests
         }
 
         [Fact]
+        public void PanelKeyMasksNameOneKeyEach()
+        {
+            Assert.Equal(new[] { "NOTHING", "UP", "DOWN", "LEFT", "RIGHT", "OK", "PLUS", "MINUS", "F1", "F2", "F3", "F4", "F5", "OK" },
+                new[] { "000", "001", "002", "004", "008", "010", "020", "040", "080", "100", "200", "400", "800", "0b0" }.Select(LCDCONTROL.getStringFromLCDHex));
+        }
+
+        [Fact]
         public void MessagesAreBuiltAndParsed()
         {
             var bytes = STATICS.createDRADARIOMessage("update", new List<object> { "display1", 60, "generated" });

@@ -561,7 +561,9 @@ namespace GALTETIX
                 theControlForm = this;
                 hotkeys_prepareHotkeys();
                 fpgui = new FrontPanelGUI();
+                fpgui_addSystemMenu();
                 fpgui.Start();
+                fpgui_HOLD_TIMER.Elapsed += fpgui_reactHoldTimer;
 
                 nvidiaConnected = WindowsMode.determineIfNvidiaConnected();
 
@@ -575,6 +577,7 @@ namespace GALTETIX
 
                 NVidiaHandle.pipesReady = !nvidiaConnected;
                 if (nvidiaConnected) bw_DisplayForcePipe.RunWorkerAsync();
+                LCDCONTROL.startLCDServer(LCDServerOutput);
                 if (DEBUGMESSAGES) MessageBox.Show("DEBUG MESSAGE Beginning TCP Communication");
                 bw_TCPCommunicator.RunWorkerAsync();
 
@@ -692,6 +695,9 @@ namespace GALTETIX
         private void LCDServerOutput(object o, DataReceivedEventArgs d)
         {
             Int32 ignored = 0;
+            if (d.Data == null) return;
+            if (fpgui.isInScrollMenu) reactToButtonPressScrollMenu(d.Data);
+            else reactToButtonPress(d.Data);
         }
 
         private void preventDuplicateInstance()
@@ -2860,7 +2866,7 @@ namespace GALTETIX
 
         //The HOLD functionality is tied exclusively to the F1-F5 keys which are more resilient.
         //The rest of the keys might trip up due to the front panel parsing mechanism.
-        static System.Timers.Timer fpgui_HOLD_TIMER = new System.Timers.Timer();
+        static System.Timers.Timer fpgui_HOLD_TIMER = new System.Timers.Timer(3000);
         private static void fpgui_reactHoldTimer(Object sender, EventArgs e) 
         {
             fpgui_HOLD_TIMER.Enabled = false;
@@ -2962,6 +2968,28 @@ namespace GALTETIX
         /// </summary>
         private static void freezeAutoDetect()
         {
+        }
+
+        /// <summary>
+        /// The panel's system entries, first among its categories: the displays' entries, rebuilt
+        /// at the end of the list, then keep their places.
+        /// </summary>
+        private static void fpgui_addSystemMenu()
+        {
+            FrontPanelGUI.MenuCategory system = new FrontPanelGUI.MenuCategory("System");
+            FrontPanelGUI.MenuDetail detect = new FrontPanelGUI.MenuDetail("Detect Displays", true);
+            detect.addDelegate_OK(fpgui_DetectDisplays);
+            system.addDetail(detect);
+            FrontPanelGUI.MenuDetail updates = new FrontPanelGUI.MenuDetail("Search for Updates", true);
+            updates.addDelegate_OK(fpgui_searchForUpdates);
+            system.addDetail(updates);
+            FrontPanelGUI.MenuDetail import = new FrontPanelGUI.MenuDetail("Import Libraries", true);
+            import.addDelegate_OK(fpgui_searchforLibraries);
+            system.addDetail(import);
+            FrontPanelGUI.MenuDetail clear = new FrontPanelGUI.MenuDetail("Clear Custom Libraries", true);
+            clear.addDelegate_OK(fpgui_clearCustomLibs);
+            system.addDetail(clear);
+            FPGUI_addMenuItem(system);
         }
 
         private static void fpgui_searchForUpdates()

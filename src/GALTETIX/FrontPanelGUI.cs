@@ -727,12 +727,21 @@ namespace GALTETIX
             SetDetails(0);
         }
 
+        /// <summary>
+        /// Shows the current category's detail p on the bottom line. Before the first category is
+        /// added, and for an index past the end, the lines are left as they are.
+        /// </summary>
         internal void SetDetails(int p)
         {
+            if (currentCategory < _maxCategories && p < _maxDetails) _detailText = _Categories[currentCategory].detailTitle(p);
         }
 
+        /// <summary>
+        /// Shows category p's title on the top line.
+        /// </summary>
         internal void SetCategory(int p)
         {
+            if (p < _maxCategories) _categoryText = _Categories[p].title;
         }
 
         internal void DownButton()
@@ -840,7 +849,12 @@ namespace GALTETIX
             }
             else
             {
+                // The result methods redraw the displays, whose entries are rebuilt at the end of
+                // the list: the location is kept as the other panel actions keep it, unless the
+                // result opened a further scroll menu.
+                memorizeLocation();
                 theScrollMenu.resultMethod(selection, index);
+                if (!isInScrollMenu) recallLocation();
                 // Replaces the detail title that stopScrollMenuMode just restored with the chosen
                 // option text.
                 _detailText = theScrollMenu.getOption(theScrollMenu.currentOptionIndex);

@@ -4,11 +4,22 @@ using System.Threading;
 using System.Net.Sockets;
 using System.IO;
 using System.Timers;
+using GALTETIX.DEBUG;
 
 namespace GALTETIX
 {
+    // The front panel (two-line LCD, arrow pad, OK, +, -, F1-F5, six LEDs) through the LCD server,
+    // _PROCS\LCDServer.exe, one text line a message each way.
+    // To the server (its stdin):
+    //   LINE <line> <text>   the text of line 0 (top) or 1 (bottom)
+    //   LED <six 0|1>        the LEDs of the arrow pad and of F1 to F5, e.g. LED 010000
+    // From the server (its stdout), a key report:
+    //   <anything> key <down> <up>   the keys pressed and released, each a 3-digit hex mask with
+    //   one bit a key from bit 0: UP, DOWN, LEFT, RIGHT, OK, PLUS, MINUS, F1, F2, F3, F4, F5;
+    //   e.g. "PANEL key 010 000" presses OK and "PANEL key 000 010" releases it.
     class LCDCONTROL
     {
+        static readonly string[] keyNames = { "UP", "DOWN", "LEFT", "RIGHT", "OK", "PLUS", "MINUS", "F1", "F2", "F3", "F4", "F5" };
         const string errorMessage = "Meltenex   ERROR   Meltenex";
         static Process LCDProcess;
         static bool LCDReady;
@@ -22,6 +33,33 @@ namespace GALTETIX
             }
             private set
             {
+            }
+        }
+
+        /// <summary>
+        /// Starts the LCD server, its key reports handed to output. Where it cannot start (no
+        /// panel), the program goes on without it.
+        /// </summary>
+        public static void startLCDServer(DataReceivedEventHandler output)
+        {
+            try
+            {
+                LCDProcess = new Process();
+                LCDProcess.StartInfo.FileName = "_PROCS\\LCDServer.exe";
+                LCDProcess.StartInfo.CreateNoWindow = true;
+                LCDProcess.StartInfo.UseShellExecute = false;
+                LCDProcess.StartInfo.RedirectStandardInput = true;
+                LCDProcess.StartInfo.RedirectStandardOutput = true;
+                LCDProcess.OutputDataReceived += output;
+                LCDProcess.Start();
+                LCDProcess.BeginOutputReadLine();
+                processWriter = LCDProcess.StandardInput;
+                processWriter.AutoFlush = true;
+            }
+            catch (Exception e)
+            {
+                LCDProcess = null;
+                ELog.SaveException(e, "The LCD server could not be started.");
             }
         }
 
@@ -44,9 +82,15 @@ namespace GALTETIX
             setLEDs(Convert.ToBoolean(rand.Next(2)), Convert.ToBoolean(rand.Next(2)), Convert.ToBoolean(rand.Next(2)), Convert.ToBoolean(rand.Next(2)), Convert.ToBoolean(rand.Next(2)), Convert.ToBoolean(rand.Next(2)));
         }
 
+        /// <summary>
+        /// The key of a 3-digit hex mask (the lowest bit set where several are), or NOTHING.
+        /// </summary>
         public static string getStringFromLCDHex(string s)
         {
-            String result = "";
+            String result = "NOTHING";
+            int mask = Convert.ToInt32(s, 16);
+            for (int i = keyNames.Length - 1; i >= 0; i--)
+                if ((mask & (1 << i)) != 0) result = keyNames[i];
             return result;
         }
         
@@ -72,6 +116,18 @@ namespace GALTETIX
 
         public static void setLEDs(bool en_arrowPad, bool en_f1, bool en_f2, bool en_f3, bool en_f4, bool en_f5)
         {
+            string leds = "";
+            foreach (bool on in new[] { en_arrowPad, en_f1, en_f2, en_f3, en_f4, en_f5 }) leds += on ? "1" : "0";
+            send("LED " + leds);
+        }
+
+        /// <summary>
+        /// One message to the server; the panel's timers and the program's threads write at once.
+        /// </summary>
+        static void send(string message)
+        {
+            if (_processWriter == null) return;
+            lock (_processWriter) _processWriter.WriteLine(message);
         }
 
         /// <summary>
@@ -89,6 +145,7 @@ namespace GALTETIX
         /// <param name="message">The message to write - don't need to be verbose, Width between the arrows is 18</param>
         private static void writeMessagetoLCD(int line, string message)
         {
+            send("LINE " + line + " " + message);
         }
         /// <summary>
         /// writes a whole line to the LCDPanel

@@ -1410,7 +1410,7 @@ namespace GALTETIX.STRUCTS
         {
             try
             {
-
+                ControlForm.FPGUI_removeMenuItem(menuItem);
             }
             catch 
             {

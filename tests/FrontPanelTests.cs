@@ -1,0 +1,72 @@
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+namespace GALTETIX.Tests
+{
+    /// <summary>
+    /// The front panel through the LCD server stand-in: keys written to frontpanel.keys and the
+    /// panel's lines read from frontpanel.txt, in the program's folder.
+    /// </summary>
+    public class FrontPanelTests
+    {
+        static readonly string panelFile = Path.Combine(RunningProgram.Folder, "frontpanel.txt");
+
+        /// <summary>
+        /// Presses the keys, then waits until the panel's two lines hold the texts (a line
+        /// longer than the panel scrolls).
+        /// </summary>
+        static void Press(string top, string bottom, params string[] keys)
+        {
+            File.AppendAllLines(Path.Combine(RunningProgram.Folder, "frontpanel.keys"), keys);
+            string[] panel = new string[0];
+            for (int i = 0; i < 200; i++)
+            {
+                Thread.Sleep(100);
+                try { panel = File.ReadAllLines(panelFile); } catch (IOException) { continue; }
+                if (panel.Length == 3 && panel[0].Contains(top) && panel[1].Contains(bottom)) return;
+            }
+            throw new Xunit.Sdk.XunitException("the panel shows " + string.Join(" / ", panel));
+        }
+
+        /// <summary>
+        /// Waits until the simulated machine's current modes include the lines.
+        /// </summary>
+        static void AwaitState(params string[] lines)
+        {
+            string[] state = new string[0];
+            for (int i = 0; i < 300 && !lines.All(state.Contains); i++)
+            {
+                Thread.Sleep(100);
+                try { state = File.ReadAllLines(RunningProgram.StateFile(null)); } catch (IOException) { }
+            }
+            foreach (string line in lines) Assert.Contains(line, state);
+        }
+
+        [Fact]
+        public void KeysOnThePanelEnableTimeAndPatternTheDisplays()
+        {
+            File.Delete(panelFile);
+            using (var program = new RunningProgram())
+            {
+                Press("System", "Detect Displays");
+                Press("1: MTX VIEW 24", "DISABLED", "RIGHT");
+                Press("1: MTX VIEW 24", "1080p@60Hz", "OK");
+                Assert.Equal("TRUE", RunningProgram.Expect("ACK", program.Request("ENUMERATE", "DISPLAYS"))[0][2]);
+                Press("1: MTX VIEW 24", "GENERATED: DETAILS", "DOWN");
+                Press("2: MTX VIEW 22", "DISABLED", "RIGHT");
+                Press("2: MTX VIEW 22", "1050p@60Hz", "OK");
+
+                Press("TO SCROLL", "(CANCEL)", "PLUS");
+                Press("TO SCROLL", "800x600p@60Hz", "PLUS", "PLUS");
+                Press("2: MTX VIEW 22", "800x600p@60Hz", "OK");
+                AwaitState(@"current \\.\DISPLAY1 1920 1080 60 32", @"current \\.\DISPLAY2 800 600 60 32");
+
+                // F1 held: safe mode forces each display to the first safe timing it supports.
+                Press("", "", "F1 6000");
+                AwaitState(@"current \\.\DISPLAY1 800 600 60 32", @"current \\.\DISPLAY2 1280 720 60 32");
+            }
+        }
+    }
+}
