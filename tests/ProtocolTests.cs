@@ -60,8 +60,38 @@ namespace GALTETIX.Tests
             Refused("BOGUS");
             Refused("VERSION");
             Refused("PROJECT", "SHOW.BIN");
-            Ok("AUDIO", "ENABLE");
             Assert.Equal(new[] { "STATUS", "LOCKAVAILABLE", "TRUE" }, Ok("STATUS"));
+        }
+
+        /// <summary>
+        /// The tone lands in the sound card stand-in's file: 16-bit samples at 44.1 kHz.
+        /// </summary>
+        [Fact]
+        public void AudioPlaysATestToneUntilDisabled()
+        {
+            File.Delete(RunningProgram.SoundFile);
+            Ok("AUDIO", "FREQUENCY", 1000);
+            Ok("AUDIO", "VOLUME", 50);
+            Ok("AUDIO", "ENABLE");
+            Thread.Sleep(2000);
+            byte[] sound = File.ReadAllBytes(RunningProgram.SoundFile);
+            short[] samples = Enumerable.Range(0, sound.Length / 2).Select(i => BitConverter.ToInt16(sound, i * 2)).ToArray();
+            Assert.True(samples.Length > 8820);
+            int upward = Enumerable.Range(1, samples.Length - 1).Count(i => samples[i - 1] < 0 && samples[i] >= 0);
+            Assert.InRange(upward * 44100.0 / samples.Length, 980, 1020);
+            Assert.InRange(samples.Max(), 16000, 16500);
+
+            Ok("AUDIO", "DISABLE");
+            long before = -1, now = 0;
+            for (int i = 0; i < 10 && now != before; i++)
+            {
+                before = now;
+                Thread.Sleep(1000);
+                now = new FileInfo(RunningProgram.SoundFile).Length;
+            }
+            Assert.Equal(before, now);
+            Refused("AUDIO", "VOLUME", "LOUD");
+            Refused("AUDIO", "BOGUS");
         }
 
         [Fact]

@@ -19,6 +19,11 @@ namespace GALTETIX.Tests
         public static readonly string Folder = Path.GetFullPath(Path.Combine(
             Path.GetDirectoryName(typeof(RunningProgram).Assembly.Location), "..", "..", "..", "..", "src", "bin", "Debug", "net48"));
 
+        /// <summary>
+        /// Where the sound card stand-in keeps what the program plays.
+        /// </summary>
+        public static readonly string SoundFile = Path.Combine(Folder, "soundcard.raw");
+
         private readonly Process process;
         private readonly TCPCommunicator client = new TCPCommunicator(TCPCommunicator.CLIENT);
         private readonly List<byte> received = new List<byte>();
@@ -38,6 +43,8 @@ namespace GALTETIX.Tests
             };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             start.EnvironmentVariables["MONO_REGISTRY_PATH"] = Path.Combine(Folder, "registry");
+            start.EnvironmentVariables["ALSA_CONFIG_PATH"] = Path.Combine(Folder, "asound.conf");
+            start.EnvironmentVariables["SIMULATED_SOUNDCARD"] = SoundFile;
             if (machine != null) start.EnvironmentVariables["SIMULATED_MACHINE"] = machine;
             process = Process.Start(start);
             if (!connect) return;

@@ -1572,11 +1572,78 @@ namespace GALTETIX
         }
 
         /// <summary>
+        /// The test tone: a sine of audio_frequency hertz at audio_volume percent of full scale,
+        /// played looping while audio_player is set.
+        /// </summary>
+        int audio_frequency = 1000;
+        int audio_volume = 50;
+        const int audio_sampleRate = 44100;
+        System.Media.SoundPlayer audio_player;
+
+        /// <summary>
         /// Enables/disables audio according to parameters
         /// </summary>
         /// <param name="parameters">Audio Parameters</param>
         private void cmd_AUDIO(List<String> parameters)
         {
+            switch (parameters[0].ToUpper())
+            {
+                case AUDIO.ENABLE:
+                    audio_play();
+                    break;
+                case AUDIO.DISABLE:
+                    audio_stop();
+                    break;
+                case AUDIO.FREQUENCY:
+                    int frequency = Int32.Parse(parameters[1]);
+                    if (frequency <= 0 || frequency > audio_sampleRate / 2) throw new Exception();
+                    audio_frequency = frequency;
+                    if (audio_player != null) audio_play();
+                    break;
+                case AUDIO.VOLUME:
+                    int volume = Int32.Parse(parameters[1]);
+                    if (volume < 0 || volume > 100) throw new Exception();
+                    audio_volume = volume;
+                    if (audio_player != null) audio_play();
+                    break;
+                default:
+                    throw new Exception();
+            }
+        }
+
+        /// <summary>
+        /// Starts the tone anew from one second of it, built as a 16-bit mono WAV in memory: a
+        /// whole number of cycles, so it loops without a seam.
+        /// </summary>
+        private void audio_play()
+        {
+            MemoryStream wav = new MemoryStream();
+            BinaryWriter writer = new BinaryWriter(wav);
+            writer.Write(Encoding.ASCII.GetBytes("RIFF"));
+            writer.Write(36 + audio_sampleRate * 2);
+            writer.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+            writer.Write(16);
+            writer.Write((short)1);
+            writer.Write((short)1);
+            writer.Write(audio_sampleRate);
+            writer.Write(audio_sampleRate * 2);
+            writer.Write((short)2);
+            writer.Write((short)16);
+            writer.Write(Encoding.ASCII.GetBytes("data"));
+            writer.Write(audio_sampleRate * 2);
+            for (int i = 0; i < audio_sampleRate; i++)
+                writer.Write((short)(Math.Sin(2 * Math.PI * audio_frequency * i / audio_sampleRate) * Int16.MaxValue * audio_volume / 100));
+            wav.Position = 0;
+
+            audio_stop();
+            audio_player = new System.Media.SoundPlayer(wav);
+            audio_player.PlayLooping();
+        }
+
+        private void audio_stop()
+        {
+            if (audio_player != null) audio_player.Stop();
+            audio_player = null;
         }
 
         /// <summary>
@@ -3062,7 +3129,8 @@ namespace GALTETIX
 
         private void toggleAudioToolStripMenuItem_Click(object sender, EventArgs e)
         {
-
+            if (audio_player == null) audio_play();
+            else audio_stop();
         }
 
         private void timer_noGUI_detectDisplays_Tick(object sender, EventArgs e)
