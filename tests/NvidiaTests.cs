@@ -18,9 +18,8 @@ namespace GALTETIX.Tests
         static int PatternWidthAt(int x)
         {
             Thread.Sleep(1000);
-            foreach (string line in RunningProgram.Run("xwininfo", "-root -children").Split('\n').Where(l => l.Contains("\"DRADARIO Pattern\"")))
+            foreach (string[] info in RunningProgram.Windows("DRADARIO Pattern"))
             {
-                string[] info = RunningProgram.Run("xwininfo", "-id " + line.Trim().Split(' ')[0]).Split('\n').Select(l => l.Trim()).ToArray();
                 if (info.Contains("Map State: IsViewable") && info.Contains("Absolute upper-left X:  " + x))
                     return int.Parse(info.First(l => l.StartsWith("Width: ")).Substring(7));
             }

@@ -36,8 +36,7 @@ namespace GALTETIX.Tests
         static int Shown(string title)
         {
             Thread.Sleep(500);
-            return RunningProgram.Run("xwininfo", "-root -children").Split('\n').Where(l => l.Contains("\"" + title + "\""))
-                .Count(l => RunningProgram.Run("xwininfo", "-id " + l.Trim().Split(' ')[0]).Contains("IsViewable"));
+            return RunningProgram.Windows(title).Count(w => w.Contains("Map State: IsViewable"));
         }
 
         static int ShownPatterns()

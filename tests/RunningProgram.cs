@@ -76,6 +76,15 @@ namespace GALTETIX.Tests
             return output;
         }
 
+        /// <summary>
+        /// What xwininfo says of each window of that title, a trimmed line each.
+        /// </summary>
+        public static IEnumerable<string[]> Windows(string title)
+        {
+            return Run("xwininfo", "-root -children").Split('\n').Where(l => l.Contains("\"" + title + "\""))
+                .Select(l => Run("xwininfo", "-id " + l.Trim().Split(' ')[0]).Split('\n').Select(i => i.Trim()).ToArray());
+        }
+
         public static string StateFile(string machine)
         {
             return Path.Combine(Folder, (machine ?? "machine.txt") + ".state");

@@ -39,8 +39,7 @@ namespace GALTETIX.Tests
                 for (int i = 0; i < 60 && !windows.Contains("Meltenex Authentication Error"); i++)
                 {
                     Thread.Sleep(500);
-                    var list = Process.Start(new ProcessStartInfo("xwininfo", "-root -children") { UseShellExecute = false, RedirectStandardOutput = true });
-                    windows = list.StandardOutput.ReadToEnd();
+                    windows = RunningProgram.Run("xwininfo", "-root -children");
                 }
                 try
                 {
