@@ -63,6 +63,17 @@ namespace GALTETIX.Tests
                 Press("2: MTX VIEW 22", "800x600p@60Hz", "OK");
                 AwaitState(@"current \\.\DISPLAY1 1920 1080 60 32", @"current \\.\DISPLAY2 800 600 60 32");
 
+                // Redrawing every display rebuilds each entry in its place: the keys stay on the
+                // display that the panel shows.
+                Press("2: MTX VIEW 22", "800x600p@60Hz", "DOWN", "F4", "UP");
+                Press("1: MTX VIEW 24", "1080p@60Hz", "LEFT");
+                Press("System", "Search for Updates", "LEFT", "DOWN", "OK");
+                Press("2: MTX VIEW 22", "800x600p@60Hz", "RIGHT", "RIGHT");
+                Press("TO SCROLL", "(CANCEL)", "OK");
+                Press("2: MTX VIEW 22", "", "PLUS", "OK");
+                AwaitState(@"current \\.\DISPLAY2 640 480 60 32");
+                Press("2: MTX VIEW 22", "640x480p@60Hz");
+
                 // F1 held: safe mode forces each display to the first safe timing it supports.
                 Press("", "", "F1 6000");
                 AwaitState(@"current \\.\DISPLAY1 800 600 60 32", @"current \\.\DISPLAY2 1280 720 60 32");

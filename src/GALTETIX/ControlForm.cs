@@ -3038,8 +3038,7 @@ namespace GALTETIX
         }
 
         /// <summary>
-        /// The panel's system entries, first among its categories: the displays' entries, rebuilt
-        /// at the end of the list, then keep their places.
+        /// The panel's system entries, first among its categories, ahead of the displays' entries.
         /// </summary>
         private static void fpgui_addSystemMenu()
         {

@@ -678,6 +678,26 @@ namespace GALTETIX
         }
 
         /// <summary>
+        /// Puts mc where old stands, so currentCategory still points at the same entry; without
+        /// old in the list, mc is added at the end. No redraw while busy, as in removeCategory.
+        /// </summary>
+        public void replaceCategory(MenuCategory old, MenuCategory mc)
+        {
+            int index = _Categories.IndexOf(old);
+            if (index == -1)
+            {
+                addCategory(mc);
+                return;
+            }
+            _Categories[index] = mc;
+            if (!isBusy)
+            {
+                SetCategory(currentCategory);
+                SetDetails(currentDetail);
+            }
+        }
+
+        /// <summary>
         /// Unlike the overload above, this removes every category with that title and neither
         /// adjusts currentCategory nor redraws.
         /// </summary>
@@ -849,9 +869,8 @@ namespace GALTETIX
             }
             else
             {
-                // The result methods redraw the displays, whose entries are rebuilt at the end of
-                // the list: the location is kept as the other panel actions keep it, unless the
-                // result opened a further scroll menu.
+                // The location is kept as the other panel actions keep it, unless the result
+                // opened a further scroll menu.
                 memorizeLocation();
                 theScrollMenu.resultMethod(selection, index);
                 if (!isInScrollMenu) recallLocation();

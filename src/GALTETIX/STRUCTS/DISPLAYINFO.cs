@@ -904,8 +904,9 @@ namespace GALTETIX.STRUCTS
         #region control center menu handling
 
         /// <summary>
-        /// Rebuilds this display's front-panel entry under the GUI's update mutex. The catch
-        /// swallows build failures so that ReleaseMutex is always reached. An exception thrown
+        /// Rebuilds this display's front-panel entry in the place of its old one, under the GUI's
+        /// update mutex. The catch removes the old entry and swallows build failures so that
+        /// ReleaseMutex is always reached. An exception thrown
         /// before the try would leave the mutex held. NVIDIA-attached displays are named with
         /// nvid_name, and line breaks are stripped from the menu title.
         /// </summary>
@@ -913,8 +914,7 @@ namespace GALTETIX.STRUCTS
         {
             ControlForm.fpgui.updateMutex.WaitOne();
             
-            if (menuItem != null)
-                removeMenuItem();
+            FrontPanelGUI.MenuCategory oldItem = menuItem;
 
             try
             {
@@ -950,10 +950,11 @@ namespace GALTETIX.STRUCTS
                     menuItem.addDetail(patMenuItem);
                 }
 
-                ControlForm.FPGUI_addMenuItem(menuItem);
+                ControlForm.fpgui.replaceCategory(oldItem, menuItem);
             }
             catch
             {
+                ControlForm.FPGUI_removeMenuItem(oldItem);
             }
 
             ControlForm.fpgui.updateMutex.ReleaseMutex();
