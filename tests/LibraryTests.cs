@@ -34,6 +34,12 @@ namespace GALTETIX.Tests
             var timing = descriptors[0];
             Assert.Equal(new[] { 14850, 1920, 280, 1080, 45 }, new[] { timing.pixelClock, timing.hActive, timing.hBlanking, timing.vActive, timing.vBlanking });
             Assert.Contains(descriptors, d => d.descriptorType == VESA_FullEDID.DetailedDescriptor.DescriptorType.MONITOR_NAME && d.text.Trim() == "MTX VIEW 24");
+
+            // Feature byte of the first timing with stereo bits 6-5-0 = 0-1-0: field sequential, right image on sync.
+            byte[] stereo = Edid();
+            stereo[71] |= 0x20;
+            edid.setRawEDID(stereo);
+            Assert.True(edid.getDetailedTimingListCopy()[0].features.HasFlag(VESA_FullEDID.DetailedDescriptor.Features.SM_Field_Sequential_Sync_Right));
         }
 
         [Fact]
@@ -41,13 +47,31 @@ namespace GALTETIX.Tests
         {
             var cea = new CEA_FullEDID();
             cea.setRawEDID(Edid().Skip(128).ToArray());
+            cea.setRawEDID(Edid().Skip(128).ToArray());
 
+            Assert.True(cea.edidValid);
             Assert.True(cea.checksumValid);
             Assert.Equal(new[] { 16, 4, 3, 2 }, cea.getVICCodesCopy());
+            Assert.Single(cea.getDetailedTimingListCopy());
             Assert.Equal(1280, cea.getDetailedTimingListCopy()[0].hActive);
             Assert.Equal(new[] { 1920, 1080, 280, 45, 60, 0 }, elbelix_loader.vicID(16));
             Assert.Equal(new[] { 1440, 480, 276, 22, 60, 1 }, elbelix_loader.vicID(6));
-            Assert.Equal(new[] { 720, 480, 276, 22, 60, 1 }, elbelix_loader.vicID(6, false));
+            Assert.Equal(new[] { 720, 480, 138, 22, 60, 1 }, elbelix_loader.vicID(6, false));
+            Assert.Equal(25, elbelix_loader.vicID(99)[4]);
+
+            // Offset 0: neither data blocks nor timings.
+            var empty = new byte[128];
+            empty[0] = 0x02; empty[1] = 0x03; empty[127] = 0xFB;
+            cea.setRawEDID(empty);
+            Assert.Empty(cea.getVICCodesCopy());
+            Assert.Empty(cea.getDetailedTimingListCopy());
+
+            // The board's own second block, read back as a sink reads it.
+            cea.setRawEDID(elbelix_loader.create_second_block(1920, 1080, 280, 45, 60));
+            Assert.Equal(new[] { 5, 4, 3, 2, 7, 6 }, cea.getVICCodesCopy());
+            var made = cea.getDetailedTimingListCopy()[0];
+            Assert.Equal(new[] { 1920, 1080, 280, 45 }, new[] { made.hActive, made.vActive, made.hBlanking, made.vBlanking });
+            Assert.Equal(60, made.vFreq, 0);
         }
 
         [Fact]

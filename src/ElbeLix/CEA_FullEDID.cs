@@ -79,6 +79,8 @@ namespace ElbeLix
 
             // Only the first 128 bytes are parsed; anything after them is ignored here.
             var EDID = getEDIDCopy().Take(128).ToList();
+            VICCodes.Clear();
+            detailedDescriptors.Clear();
 
 
             tag_code = STATICS.takeFirst(ref EDID);
@@ -104,8 +106,9 @@ namespace ElbeLix
             byte dbyte; int tagcode; int paylength;
             // This relies on takeFirst removing the byte it returns. The loop stops when exactly
             // 128 - DTD_start bytes remain, i.e. at offset DTD_start. Example: DTD_start 4 means
-            // no data blocks. The payload lengths must add up to exactly DTD_start - 4.
-            while (EDID.Count != 128 - DTD_start)
+            // no data blocks, and DTD_start 0 means neither data blocks nor timings. The payload
+            // lengths must add up to exactly DTD_start - 4.
+            while (DTD_start != 0 && EDID.Count != 128 - DTD_start)
             {
                 dbyte = STATICS.takeFirst(ref EDID);
                 // Header byte: top 3 bits are the tag, low 5 bits the payload length. Example:
@@ -210,6 +213,8 @@ namespace ElbeLix
 
 
 
+            edidValid = true;
+
             //Checksum   
             b1 = 0;
             // The checksum uses the full stored copy, not the consumed list, and needs at least
@@ -275,8 +280,8 @@ namespace ElbeLix
              byte msb_vSyncPulse2 = (byte)((b1 & 0x03));
             dtd.hSyncOffset_pixels= new byte [] { msb_hSyncOffset, lsb_hSyncOffset }.byteArrayToInt();
             dtd.hSyncPulse_pixels = new byte[] { msb_hSyncPulse, lsb_hSyncPulse }.byteArrayToInt();
-            dtd.vSyncOffset_lines = new byte[] { msb_vSyncOffset2, msb_vSyncOffset }.byteArrayToInt();
-            dtd.vSyncPulse_lines = new byte[] { msb_vSyncPulse2, msb_vSyncPulse }.byteArrayToInt();
+            dtd.vSyncOffset_lines = (msb_vSyncOffset2 << 4) | msb_vSyncOffset;
+            dtd.vSyncPulse_lines = (msb_vSyncPulse2 << 4) | msb_vSyncPulse;
 
 
 
@@ -316,13 +321,13 @@ namespace ElbeLix
             if (!bits[6] && !bits[5]) dtd.features |= VESA_FullEDID.DetailedDescriptor.Features.SM_No_Stereo;
 
             // With bits 6-5 both clear there is no stereo, whatever bit 0 is.
-            if (bits[0])
+            if (!bits[0])
             {
                 if (bits[6])
                 {
 
                     if (bits[5]) dtd.features |= VESA_FullEDID.DetailedDescriptor.Features.SM_4Way_Interleaved;
-                    else dtd.features = dtd.features;
+                    else dtd.features |= VESA_FullEDID.DetailedDescriptor.Features.SM_Field_Sequential_Sync_Left;
                 }
                 else
                 {

@@ -277,7 +277,7 @@ namespace ElbeLix
 		 */
 			public static byte[] create_second_block(int horizontalCount , int verticalCount, int horizontalBlanking, int verticalBlanking, int refreshRate)
         	{
-				byte[] secondEdid = HexStringToByteArray("02 03 17 F0 46 05 04 03 02 07 06 23 09 07 07 83 01 00 00 65 03 0C 00 10 00 01 1D 80 18 71 1C 16 20 58 2C 25 00 0F 48 42 00 00 9E 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 F8 ");
+				byte[] secondEdid = HexStringToByteArray("02 03 19 F0 46 05 04 03 02 07 06 23 09 07 07 83 01 00 00 65 03 0C 00 10 00 01 1D 80 18 71 1C 16 20 58 2C 25 00 0F 48 42 00 00 9E 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 00 F8 ");
 				long totalPixel = refreshRate * (horizontalCount + horizontalBlanking) * (verticalBlanking+ verticalCount);
 				long maximumPixelCount = totalPixel / 10000;
 				string tmp = Convert.ToString(maximumPixelCount, 16);
@@ -383,7 +383,7 @@ namespace ElbeLix
         /// <summary>
         /// Returns {h active, v active, h blank, v blank, refresh, interlaced} for a timing code.
         /// Each entry is "h:v:hblank:vblank:refresh:interlace". doubleClocked picks the doubled
-        /// horizontal width for the entries that have two forms.
+        /// horizontal width and blanking for the entries that have two forms.
         /// </summary>
         public static int[] vicID(int vic, bool doubleClocked = true)
         {
@@ -398,16 +398,16 @@ namespace ElbeLix
             names.Add(5, "1920:1080:280:22:60:1");
             
             if (doubleClocked) names.Add(6, "1440:480:276:22:60:1");
-            else names.Add(6, "720:480:276:22:60:1");
+            else names.Add(6, "720:480:138:22:60:1");
             
             if (doubleClocked) names.Add(7, "1440:480:276:22:60:1");
-            else names.Add(7, "720:480:276:22:60:1");
+            else names.Add(7, "720:480:138:22:60:1");
             
-            if (doubleClocked) names.Add(8, "1440:240:276:22:60:1");
-            else names.Add(8, "720:240:276:22:60:1");
+            if (doubleClocked) names.Add(8, "1440:240:276:22:60:0");
+            else names.Add(8, "720:240:138:22:60:0");
             
-            if (doubleClocked) names.Add(9, "1440:240:276:22:60:1");
-            else names.Add(9, "720:240:276:22:60:1");
+            if (doubleClocked) names.Add(9, "1440:240:276:22:60:0");
+            else names.Add(9, "720:240:138:22:60:0");
             
             names.Add(10, "2880:480:552:22:60:1");
             names.Add(11, "2880:480:552:22:60:1");
@@ -422,17 +422,17 @@ namespace ElbeLix
             names.Add(20, "1920:1080:720:22:50:1");
             
             if (doubleClocked) names.Add(21, "1440:576:288:24:50:1");
-            else names.Add(21, "720:576:288:24:50:1");
+            else names.Add(21, "720:576:144:24:50:1");
             
             if (doubleClocked) names.Add(22, "1440:576:288:24:50:1");
-            else names.Add(22, "720:576:288:24:50:1");
+            else names.Add(22, "720:576:144:24:50:1");
             
 
             if (doubleClocked) names.Add(23, "1440:288:288:24:50:0");
-            else names.Add(23, "720:288:288:24:50:0");
+            else names.Add(23, "720:288:144:24:50:0");
             
             if (doubleClocked) names.Add(24, "1440:288:288:24:50:0");
-            else names.Add(24, "720:288:288:24:50:0");
+            else names.Add(24, "720:288:144:24:50:0");
             
             names.Add(25, "2880:576:576:24:50:1");
             names.Add(26, "2880:576:576:24:50:1");
@@ -456,10 +456,10 @@ namespace ElbeLix
             names.Add(43, "720:576:144:49:100:0");
             
             if (doubleClocked) names.Add(44, "1440:576:288:24:100:1");
-            else names.Add(44, "720:576:288:24:100:1");
+            else names.Add(44, "720:576:144:24:100:1");
             
             if (doubleClocked) names.Add(45, "1440:576:288:24:100:1");
-            else names.Add(45, "720:576:288:24:100:1");
+            else names.Add(45, "720:576:144:24:100:1");
 
             names.Add(46, "1920:1080:280:22:120:1");
             names.Add(47, "1280:720:370:30:120:0");
@@ -468,30 +468,30 @@ namespace ElbeLix
             names.Add(49, "720:480:138:45:120:p");
             
             if (doubleClocked) names.Add(50, "1440:480:276:22:120:1");
-            else names.Add(50, "720:480:276:22:120:1");
+            else names.Add(50, "720:480:138:22:120:1");
             
             if (doubleClocked) names.Add(51, "1440:480:276:22:120:1");
-            else names.Add(51, "720:480:276:22:120:1");
+            else names.Add(51, "720:480:138:22:120:1");
             
 
             names.Add(52, "720:576:144:49:200:0");
             names.Add(53, "720:576:144:49:200:0");
             
             if (doubleClocked) names.Add(54, "1440:576:288:24:200:1");
-            else names.Add(54, "720:576:288:24:200:1");
+            else names.Add(54, "720:576:144:24:200:1");
             
             if (doubleClocked) names.Add(55, "1440:576:288:24:200:1");
-            else names.Add(55, "720:576:288:24:200:1");
+            else names.Add(55, "720:576:144:24:200:1");
             
 
             names.Add(56, "720:480:138:45:240:0");
             names.Add(57, "720:480:138:45:240:0");
             
             if (doubleClocked) names.Add(58, "1440:480:276:22:240:1");
-            else names.Add(58, "720:480:276:22:240:1");
+            else names.Add(58, "720:480:138:22:240:1");
             
             if (doubleClocked) names.Add(59, "1440:480:276:22:240:1");
-            else names.Add(59, "720:480:276:22:240:1");
+            else names.Add(59, "720:480:138:22:240:1");
             
 
             names.Add(60, "1280:720:2020:30:24:0");
@@ -533,7 +533,7 @@ namespace ElbeLix
             names.Add(96, "3840:2160:1440:90:50:0");
             names.Add(97, "3840:2160:560:90:60:0");
             names.Add(98, "4096:2160:1404:90:24:0");
-            names.Add(99, "4096:2160:1184:90:24:0");
+            names.Add(99, "4096:2160:1184:90:25:0");
             names.Add(100, "4096:2160:304:90:30:0");
             names.Add(101, "4096:2160:1184:90:50:0");
             names.Add(102, "4096:2160:304:90:60:0");

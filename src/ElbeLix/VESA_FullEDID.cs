@@ -40,8 +40,8 @@ namespace ElbeLix
             rawEDID.AddRange(byteList);
 
             // Every public property below is written only by this parse. If parsing throws part
-            // way, the fields set so far keep their new values and the later ones keep whatever
-            // they held before.
+            // way, the fields set so far keep their new values, the later ones keep whatever
+            // they held before, and edidValid is false.
             parseEDID();
         }
         /// <summary>
@@ -229,11 +229,7 @@ namespace ElbeLix
                 Interlaced = 1,
                 SM_No_Stereo = 2,
                 SM_Field_Sequential_Sync_Right = 4,
-                /// <summary>
-                /// This value is zero, so ORing it in changes nothing and HasFlag always reports it
-                /// as present.
-                /// </summary>
-                SM_Field_Sequential_Sync_Left = 0,
+                SM_Field_Sequential_Sync_Left = 8,
                 SM_4Way_Interleaved = 16,
                 SM_2Way_Interleaved_Right_Even = 32,
                 SM_2Way_Interleaved_Left_Even = 64,
@@ -332,12 +328,12 @@ namespace ElbeLix
         private void parseEDID()
         {
             #region Try Raw Parse
-            // Any exception, whether from a short list, an unsupported descriptor or a bad
-            // conversion, is swallowed, and the parse stops there.
+            // Any exception, whether from a short list or a bad conversion, stops the parse there
+            // and leaves edidValid false.
             try
             {
                 // The header check at the start is the only thing that sets this true. A later
-                // failure does not clear it.
+                // failure clears it again in the catch below.
                 edidValid = false;                          // Assume invalidity until successful parsing completion
 
                 // Works on a copy because every parse helper removes the bytes it reads from the
@@ -431,8 +427,8 @@ namespace ElbeLix
             #region Catch Raw Parsing Failure
             catch
             {
-                // The caller gets no signal here. Check edidValid and the fields to see how far
-                // the parse got.
+                // edidValid false tells the caller that the fields may be incomplete or stale.
+                edidValid = false;
                 return;
             }
             #endregion
@@ -563,12 +559,11 @@ namespace ElbeLix
                         #endregion
                         #region Additional White Point Data
                         case 0xFB:                      // ADDITIONAL_WHITE_POINT_DATA_BLOCK
+                            // The 13 bytes are skipped, as for an unrecognised tag, so the parse
+                            // goes on with the next descriptor.
                             for (int x = 0; x < 13; x++)
                                 b1 = STATICS.takeFirst(ref EDID);
-                            // The 13 bytes are consumed first, but the throw ends the whole parse,
-                            // so later descriptors, the extension count and the checksum are never
-                            // read.
-                            throw new NotSupportedException();
+                            break;
                         #endregion
                         #region Additional Standard Timing Identifiers
                         case 0xFA:
@@ -688,10 +683,10 @@ namespace ElbeLix
 
                 dd.hSyncOffset_pixels = STATICS.byteArrayToInt(new byte[] { hSyncOffset_high, hSyncOffset_low });
                 dd.hSyncPulse_pixels = STATICS.byteArrayToInt(new byte[] { hSyncPulse_high, hSyncPulse_low });
-                // Unlike the horizontal pair, these arrays are built as {low, high}. The two-bit
-                // part is put in front of the four-bit part.
-                dd.vSyncOffset_lines = STATICS.byteArrayToInt(new byte[] { vSyncOffset_low, vSyncOffset_high });
-                dd.vSyncPulse_lines = STATICS.byteArrayToInt(new byte[] { vSyncPulse_low, vSyncPulse_high });
+                // Unlike the horizontal pair, the two-bit part (named _low here) sits above the
+                // four-bit part, giving 6-bit values.
+                dd.vSyncOffset_lines = (vSyncOffset_low << 4) | vSyncOffset_high;
+                dd.vSyncPulse_lines = (vSyncPulse_low << 4) | vSyncPulse_high;
 
                 b1 = STATICS.takeFirst(ref EDID);
                 b2 = STATICS.takeFirst(ref EDID);
@@ -737,7 +732,7 @@ namespace ElbeLix
                 // branches below may set it again.
                 if ( !bFeatureFlags[6] && !bFeatureFlags[5])    dd.features |= DetailedDescriptor.Features.SM_No_Stereo;
                 
-                if ( bFeatureFlags[0] )
+                if ( !bFeatureFlags[0] )
                 {
                     if (bFeatureFlags[6])
                     {
@@ -971,9 +966,9 @@ namespace ElbeLix
                 else
                 {
                     if (maxVertBaseCM != 0) maxHorizontalImageSize = maxHorzBaseCM.ToString();
-                    else maxHorizontalImageSize = "Landscape: " + ((maxHorzBaseCM + 99) / 100);
+                    else maxHorizontalImageSize = "Landscape: " + ((maxHorzBaseCM + 99) / 100.0);
                     if (maxHorzBaseCM != 0) maxVerticalImageSize = maxVertBaseCM.ToString();
-                    else maxVerticalImageSize = "Portrait: " + (100 / (maxVertBaseCM + 99));
+                    else maxVerticalImageSize = "Portrait: " + (100.0 / (maxVertBaseCM + 99));
                 }
             }
         }
