@@ -79,5 +79,38 @@ namespace GALTETIX.Tests
                 AwaitState(@"current \\.\DISPLAY1 800 600 60 32", @"current \\.\DISPLAY2 1280 720 60 32");
             }
         }
+
+        /// <summary>
+        /// The entry that the panel shows goes while it is the last one (a display gone when the
+        /// displays are found again): the panel shows the entry before it.
+        /// </summary>
+        [Fact]
+        public void RemovingTheShownLastEntryShowsTheOneBefore()
+        {
+            var panel = new FrontPanelGUI();
+            var system = new FrontPanelGUI.MenuCategory("System");
+            system.addDetail(new FrontPanelGUI.MenuDetail("Detect Displays"));
+            var display = new FrontPanelGUI.MenuCategory("2: MTX VIEW 22");
+            display.addDetail(new FrontPanelGUI.MenuDetail("DISABLED"));
+            display.addDetail(new FrontPanelGUI.MenuDetail("GENERATED: DETAILS"));
+            panel.addCategory(system);
+            panel.addCategory(display);
+            panel.RightButton();
+            panel.DownButton();
+
+            panel.removeCategory(display);
+            panel.redraw();
+            Assert.Equal("System", panel._categoryText);
+            Assert.Equal("Detect Displays", panel._detailText);
+        }
+
+        /// <summary>
+        /// F3 names each saved EDID file after its display, kept to the EDID folder.
+        /// </summary>
+        [Fact]
+        public void SavedEdidFilesAreNamedWithoutFolderSeparators()
+        {
+            Assert.Equal("1_.DISPLAY1", DEBUG.EDIDSerializer.CleanFilename(@"1: \\.\DISPLAY1"));
+        }
     }
 }

@@ -105,6 +105,21 @@ namespace GALTETIX.Tests
         }
 
         [Fact]
+        public void DebugConsoleHidesWhenClosedButLetsTheProgramExit()
+        {
+            using (var console = new frm_controlDebugConsole())
+            {
+                var closing = typeof(frm_controlDebugConsole).GetMethod("frm_controlDebugConsole_FormClosing", Any);
+                var byUser = new FormClosingEventArgs(CloseReason.UserClosing, false);
+                var byExit = new FormClosingEventArgs(CloseReason.ApplicationExitCall, false);
+                closing.Invoke(console, new object[] { console, byUser });
+                closing.Invoke(console, new object[] { console, byExit });
+                Assert.True(byUser.Cancel);
+                Assert.False(byExit.Cancel);
+            }
+        }
+
+        [Fact]
         public void NvidiaIsAvailableOnlyWhenAnAdapterNamesIt()
         {
             string machine = Path.GetTempFileName();

@@ -526,7 +526,8 @@ namespace GALTETIX
 
         /// <summary>
         /// Each line has its own timer. The handler disables its timer while it runs, since the
-        /// 1500 ms sleeps are longer than the 500 ms interval and ticks would otherwise overlap.
+        /// 1500 ms sleeps are longer than the 500 ms interval and ticks would otherwise overlap,
+        /// and leaves it off when setBusy(true) came meanwhile; setBusy(false) starts it again.
         /// updateDisplay redraws both lines, so either timer also refreshes the other line at its
         /// current position.
         /// </summary>
@@ -549,7 +550,7 @@ namespace GALTETIX
                 {
                     line1Position = 0;
                     Thread.Sleep(1500);
-                    _autoScrollTimer1.Enabled = true;
+                    _autoScrollTimer1.Enabled = !isBusy;
                     return;
                 }
             }
@@ -557,7 +558,7 @@ namespace GALTETIX
             {
 
             }
-            _autoScrollTimer1.Enabled = true;
+            _autoScrollTimer1.Enabled = !isBusy;
         }
 
         private void _autoScrollTimer2_Elapsed(object sender, ElapsedEventArgs e)
@@ -577,7 +578,7 @@ namespace GALTETIX
 
                     Thread.Sleep(1500);
 
-                    _autoScrollTimer2.Enabled = true;
+                    _autoScrollTimer2.Enabled = !isBusy;
 
                     return;
                 }
@@ -585,7 +586,7 @@ namespace GALTETIX
             catch
             {
             }
-            _autoScrollTimer2.Enabled = true;
+            _autoScrollTimer2.Enabled = !isBusy;
         }
 
         #region FullMenuCode:
@@ -652,8 +653,9 @@ namespace GALTETIX
 
         /// <summary>
         /// Removing an earlier entry shifts currentCategory down so it still points at the same
-        /// category. Example: with current 3, removing index 1 gives current 2. No redraw while
-        /// busy, so the Busy text stays.
+        /// category. Example: with current 3, removing index 1 gives current 2. Removing the
+        /// current entry shows the first detail of the entry that takes its place, or of the one
+        /// before it when it was the last. No redraw while busy, so the Busy text stays.
         /// </summary>
         public void removeCategory(MenuCategory mc)
         {
@@ -665,7 +667,12 @@ namespace GALTETIX
                 {
                     currentCategory--;
                 }
+                else if (index == currentCategory)
+                {
+                    currentDetail = 0;
+                }
                 _Categories.Remove(mc);
+                if (currentCategory > 0 && currentCategory == _Categories.Count) currentCategory--;
                 if (!isBusy)
                 {
                     SetCategory(currentCategory);
@@ -1033,7 +1040,7 @@ namespace GALTETIX
         /// Scanning past the end throws, and the fallback jumps to item 0 whether or not it is a
         /// chapter. It does not search again from the start. Example: with chapters at 1 and 3 and
         /// current index 3, index 4 is not a chapter, 5 throws, and item 0 is shown. With an empty
-        /// list the fallback itself throws ArgumentOutOfRangeException.
+        /// list nothing is shown.
         /// </summary>
         private void cycleNextChapter()
         {//will run through the chapters dictionary looking for the next chapter, and then will follow
@@ -1052,7 +1059,7 @@ namespace GALTETIX
             }
             catch
             {
-                setMinDetailItem(minDetailMenuItems[0]);
+                setMinDetailItem(minDetailMenuItems.FirstOrDefault());
                 return;
             }
         }
@@ -1126,8 +1133,9 @@ namespace GALTETIX
                     
                 }
             }
-            catch
+            catch (Exception e)
             {
+                ELog.SaveException(e, "Error updating firmware");
             }
             // Reached on every release, whether or not an update was tried, so the bottom line
             // always returns to the IP address.

@@ -9,10 +9,11 @@ namespace GALTETIX {
     }
 
     /// <summary>
-    /// Closing only hides the window so the same instance keeps its text and can be shown again.
+    /// Closing by the user only hides the window so the same instance keeps its text and can be
+    /// shown again; an application exit or a Windows shutdown closes it.
     /// </summary>
     private void frm_controlDebugConsole_FormClosing(object sender, FormClosingEventArgs e) {
-      e.Cancel = true;
+      e.Cancel = (e.CloseReason == CloseReason.UserClosing);
       this.Visible = false;
     }
 

@@ -56,14 +56,14 @@ namespace GALTETIX
                 // the command threads and their calls run where the window is painted.
                 this.CreateHandle();
             }
-            catch { }
+            catch (Exception e) { DEBUG.ELog.SaveException(e, "Error creating the pattern window"); }
             // Key presses on the pattern window are handed to the control form, so the operator
             // can step patterns while this window has focus.
             this.KeyPress += new KeyPressEventHandler(ControlForm.theControlForm.ControlForm_KeyPress);
 
             
             this.AllowTransparency = false;
-            this.Cursor = new Cursor("BLANK.cur");
+            this.Cursor = blankCursor;
         }
 
         protected override void Dispose(bool disposing)
@@ -182,9 +182,8 @@ namespace GALTETIX
                     this.currentTiming.colorDepth = 32;
                 }
                  ));
+                return;
             }
-            // This block also runs after the Invoke above returns, so on a non-UI thread it sets
-            // Size again from the wrong thread; on the UI thread only this block runs.
             this.Size = new Size(hRes, vRes);
             this.refreshRate = fr;
             this.currentTiming.hres = hRes;
@@ -257,8 +256,12 @@ namespace GALTETIX
                 // unreadable file from recursing forever.
                 if (!retried) setImage(fi, true);
             }
-            catch
+            catch (Exception e)
             {
+                // The old images are already disposed, so the box must not paint them.
+                this.pb_image.Image = null;
+                this.pb_image.BackgroundImage = null;
+                DEBUG.ELog.SaveException(e, "Error loading bitmap " + fi.FullName);
             }
         }
         public void resetSize()
@@ -356,9 +359,9 @@ namespace GALTETIX
             if (imagesLoaded)
             {
                 timer_sequenceTimer.AutoReset = true;
-                // The handler is added on every call, so each re-show in sequence mode attaches
-                // another Tick handler to the same timer; each one only sets updateSequence, so
-                // extra handlers do not speed up playback.
+                // The handler is taken off before it is added, so each re-show in sequence mode
+                // keeps one Tick handler on the timer.
+                timer_sequenceTimer.Elapsed -= timer_sequenceTimer_Tick;
                 timer_sequenceTimer.Elapsed += timer_sequenceTimer_Tick;
                 
                 // The interval is whole milliseconds per frame: at the default 4 frames per second
@@ -382,6 +385,10 @@ namespace GALTETIX
 
                 this.sequenceDirectory = d;
                 List<FileInfo> files = (d.GetFiles(@"*.bmp")).ToList();
+                // The box may show one of the old frames, so it lets go of it before they are
+                // disposed.
+                this.pb_image.Image = null;
+                foreach (Bitmap b in sequenceBitmaps) b.Dispose();
                 sequenceBitmaps.Clear();
                 try
                 {
@@ -412,7 +419,7 @@ namespace GALTETIX
                         }
                     }
                 }
-                catch { }
+                catch { return false; }
 
 
                 // Turns the count of loaded frames into the last valid index, so three frames give
@@ -514,8 +521,7 @@ namespace GALTETIX
             for (int currentIndex = 0; currentIndex < maxIndex; currentIndex++)
             {
                 // Matches case-insensitively on the folder plus name. If the current file is not
-                // in the folder, resourceFile keeps its full old path and the prefix below is
-                // added again, giving "BITMAPS\BITMAPS\...".
+                // in the folder, resourceFile keeps its full old path and no prefix is added.
                 if (@"BITMAPS\"+fs[currentIndex].Name.ToUpper() == oldFilename.ToUpper())
                 {
                     if (forwards)
@@ -545,7 +551,7 @@ namespace GALTETIX
                     break;
                 }
             }
-            this.resourceFile = "BITMAPS\\" + this.resourceFile;
+            if (!this.resourceFile.Contains("\\")) this.resourceFile = "BITMAPS\\" + this.resourceFile;
 
             this.theDisplayInfo.patternStructure_current.FILENAME = this.resourceFile;
         }
@@ -612,7 +618,7 @@ namespace GALTETIX
                     break;
                 }
             }
-            this.resourceFile = @"VIDEOS\" + this.resourceFile;
+            if (!this.resourceFile.Contains("\\")) this.resourceFile = @"VIDEOS\" + this.resourceFile;
            
             this.theDisplayInfo.patternStructure_current.FILENAME = this.resourceFile;
         }
@@ -753,12 +759,14 @@ namespace GALTETIX
                         break;
                      
                 }
+                g.Dispose();
 
 
                 generated_setImageToGenerated(theForm);
             }
-            catch
+            catch (Exception e)
             {
+                DEBUG.ELog.SaveException(e, "Error drawing generated pattern");
             }
         }
 
@@ -895,9 +903,10 @@ namespace GALTETIX
             this.Cursor = Cursors.Default;
         }
 
+        private Cursor blankCursor = new Cursor("BLANK.cur");
         private void frm_displayImage_MouseHover(object sender, EventArgs e)
         {
-            this.Cursor = new Cursor("BLANK.cur");
+            this.Cursor = blankCursor;
         }
         public bool image_tile_enabled = true;
         internal bool updatePatternAnyway = false;

@@ -43,8 +43,9 @@ namespace GALTETIX_GUI
 	  default:
         break;
 	  }
-      // Only this fallback path is guarded. A failure there shows a message, triggers Cancel and
-      // sets error, so the caller should check error after construction.
+      // Only this fallback path is guarded. A failure there shows a message and sets error; the
+      // form is not shown yet, so the Cancel click does nothing and the caller checks error
+      // before showing it.
       try
      { setupLabels(fi, importType); }
       catch
@@ -107,9 +108,9 @@ namespace GALTETIX_GUI
           string yRes = p.Split('_').First().Split('X').Last();
           if (Convert.ToInt32(yRes) != 0)
           { // the second element was numeric... probably a resolution
-            // Takes the text after the last underscore, so "640X480_MY_CLIP.AVI" yields "CLIP",
-            // not "MY_CLIP".
-            returnName = p.Split('_').Last().Split('.').First();
+            // Takes the text after the first underscore, so "640X480_MY_CLIP.AVI" yields
+            // "MY_CLIP".
+            returnName = p.Substring(p.IndexOf('_') + 1).Split('.').First();
             return returnName;
           }
         }

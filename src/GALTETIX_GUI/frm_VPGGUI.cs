@@ -377,7 +377,7 @@ namespace GALTETIX_GUI
 
       using (frm_FileImport import = new frm_FileImport(fi, type))
       {
-        if (import.ShowDialog(this) != DialogResult.OK || import.error) return;
+        if (import.error || import.ShowDialog(this) != DialogResult.OK) return;
         string target = importTarget(import, type);
         runRequest(() => { synchronize(fi, target); loadDisplays(); }, "Imported " + target + ".");
       }

@@ -34,7 +34,7 @@ namespace GALTETIX.DEBUG
     /// <summary>
     /// Strips characters that are not allowed in Windows file names, plus newline.
     /// </summary>
-    private static Regex DisplaySavename = new Regex("[\\/:*?\"<>|\n]");
+    private static Regex DisplaySavename = new Regex("[\\\\/:*?\"<>|\n]");
 
     static EDIDSerializer() {
       if(!Directory.Exists(_EDID_SAVE_LOC))

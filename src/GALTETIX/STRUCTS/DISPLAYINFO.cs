@@ -596,7 +596,7 @@ namespace GALTETIX.STRUCTS
 
                 detailsPanel = new frm_instructionDetails(
                     forceMode_current.ToString(),
-                    nvid_name == null ? wind_name : nvid_name,
+                    string.IsNullOrEmpty(nvid_name) ? wind_name : nvid_name,
                     forceStructure_current.HRES + "x" + forceStructure_current.VRES + "@" + forceStructure_current.REFR + "Hz" + forceStructure_current.BPP + "bpp",
                     patternMode_current.ToString(),
                     displayForm.resourceFile,

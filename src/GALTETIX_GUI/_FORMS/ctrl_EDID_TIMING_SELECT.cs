@@ -112,7 +112,8 @@ namespace GALTETIX_GUI._FORMS
     private void _ManageComboBoxContents(int bpp)
     {
       // Syncs the mode combo with the stored forceMode. Changing the index raises
-      // comboBox1_SelectedIndexChanged, which re-enables or disables the radio buttons.
+      // comboBox1_SelectedIndexChanged, which re-enables the radio buttons of the depths that
+      // have modes, or disables them all.
       if (_TheDisplayInfo.forceMode == GALTETIX.ENUMS.FORCEMODES.FORCEMODE.EDID)
         comboBox_ResolutionMode.SelectedIndex = 0;
       else
@@ -229,6 +230,7 @@ namespace GALTETIX_GUI._FORMS
         radioButton_bpp_16.Enabled = true;
         radioButton_bpp_32.Enabled = true;
         radioButton_bpp_8.Enabled = true;
+        _ManageRadioButtonsEnabled(_TheDisplayInfo);
         // The warning about invalid timings is shown only in Define mode.
         label2.Visible = false;
       }
