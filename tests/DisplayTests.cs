@@ -26,6 +26,21 @@ namespace GALTETIX.Tests
                 Assert.Equal(new[] { "720 400 70 32", "640 480 60 32", "800 600 60 32", "1024 768 60 32", "1280 1024 60 32", "1680 1050 60 32", "1920 1080 60 32" }, timings);
                 Assert.Contains("1152|864|60|32", string.Join("|", RunningProgram.Expect("ACK", program.Request("ENUMERATE", "SUPPORTED", "2"))[0]));
             }
+
+            // A monitor with no EDID in the registry is passed over; the display after it is still found.
+            string machine = Path.Combine(RunningProgram.Folder, "machine_noedid.txt");
+            File.WriteAllLines(machine, File.ReadAllLines(Path.Combine(RunningProgram.Folder, "machine.txt")).SelectMany(l => l.StartsWith(@"adapter \\.\DISPLAY2")
+                ? new[] { @"adapter \\.\DISPLAY3 Simulated Display Adapter C", @"monitor \\.\DISPLAY3 VRT0001 5&1a2b3c4d&0&UID4355", l } : new[] { l }));
+            try
+            {
+                using (var program = new RunningProgram("machine_noedid.txt"))
+                    Assert.Contains("2: MTX VIEW 22", RunningProgram.Expect("ACK", program.Request("ENUMERATE", "DISPLAYS"))[0].Select(v => v.Trim()));
+            }
+            finally
+            {
+                File.Delete(machine);
+                File.Delete(RunningProgram.StateFile("machine_noedid.txt"));
+            }
         }
 
         [Fact]

@@ -69,5 +69,26 @@ namespace GALTETIX.Tests
                 Assert.Equal(new[] { "NACK", "MODE NOT SUPPORTED: 1366X768@60" }, RunningProgram.Expect("NACK", program.Request("FORCE"))[0]);
             }
         }
+
+        /// <summary>
+        /// Without its display-force helper the program gives up on it after its attempts, logs
+        /// that, and still serves the displays.
+        /// </summary>
+        [Fact]
+        public void WithoutTheHelperTheProgramStillStarts()
+        {
+            string helper = Path.Combine(RunningProgram.Folder, "_PROCS", "PipeMode.exe");
+            File.Move(helper, helper + ".away");
+            try
+            {
+                using (var program = new RunningProgram())
+                    Assert.Equal("1: MTX VIEW 24", RunningProgram.Expect("ACK", program.Request("ENUMERATE", "DISPLAYS"))[0][1].Trim());
+                Assert.Contains("Error starting the display-force helper", File.ReadAllText(Path.Combine(RunningProgram.Folder, "_DEBUG", "ERROR.VPLOG")));
+            }
+            finally
+            {
+                File.Move(helper + ".away", helper);
+            }
+        }
     }
 }

@@ -179,7 +179,7 @@ namespace GALTETIX.Tests
                 Assert.Equal("ACK", Synchronize("BITMAPS_C\\SYNC.TXT", "longer", "SIZE"));
                 Assert.Equal("longer", File.ReadAllText(landed));
                 Assert.Equal("ACK", Synchronize("BITMAPS_C\\SYNC.TXT", "again", "ALWAYS"));
-                Assert.Equal("again", File.ReadAllText(landed).Substring(0, 5));
+                Assert.Equal("again", File.ReadAllText(landed));
 
                 Assert.Equal("NACK", Synchronize("..\\OUTSIDE.TXT", "x", "ALWAYS"));
                 Assert.False(File.Exists(Path.Combine(RunningProgram.Folder, "..", "OUTSIDE.TXT")));

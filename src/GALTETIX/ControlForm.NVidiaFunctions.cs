@@ -22,11 +22,11 @@ namespace GALTETIX
 
         public static bool pipesReady = false;
 
-        internal static void initialize()
+        internal static void initialize(int attempt = 0)
         {
-            // A new mutex is created on every call, including the restart from awaitPipeMessage.
-            // Threads already waiting hold a reference to the previous instance.
-            NvidiaPipeMutex = new System.Threading.Mutex();
+            // The one mutex is kept across restarts: the thread restarting from awaitPipeMessage
+            // already holds it, and threads waiting on it go on once the restart lets go of it.
+            NvidiaPipeMutex = NvidiaPipeMutex ?? new System.Threading.Mutex();
             NvidiaPipeMutex.WaitOne();
             try
             {
@@ -141,10 +141,17 @@ namespace GALTETIX
             catch (Exception e)
             {
                 // A nested restart that already completed ends this attempt. Any other error
-                // retries initialization from the start, with no limit on the number of attempts.
+                // lets go of the mutex and retries initialization from the start, ten attempts
+                // in all; then the error is logged and the start goes on without the helper.
                 if (e.Message == "RE-INIT-COMPLETE")
                     return;
-                initialize();
+                NvidiaPipeMutex.ReleaseMutex();
+                if (attempt < 9) initialize(attempt + 1);
+                else
+                {
+                    GALTETIX.DEBUG.ELog.SaveException(e, "Error starting the display-force helper");
+                    pipesReady = true;
+                }
             }
         }
 
@@ -157,7 +164,7 @@ namespace GALTETIX
         /// <summary>
         /// Fills in helper handles, GPU handles, names and masks for the displays in
         /// disps_displayInformationList. It returns false after logging on any error. It releases
-        /// the mutex on both paths.
+        /// the mutex on both paths, except after a helper restart, which has released it.
         /// </summary>
         public static bool enumDisplays()
         {
@@ -233,6 +240,8 @@ namespace GALTETIX
             catch (Exception e)
             {
                 GALTETIX.DEBUG.ELog.SaveException(e, "Error enumerating displays");
+                if (e.Message == "RE-INIT-COMPLETE")
+                    return false;
                 NvidiaPipeMutex.ReleaseMutex();
                 return false;
             }
@@ -326,9 +335,9 @@ namespace GALTETIX
                             dispInfo.nvid_name = dispInfo.wind_name;
                         }
                     }
-                    // A name of length 3 is only the "n: " prefix, meaning no monitor name was
-                    // found. The manufacturer and product code are used instead.
-                    if (dispInfo.nvid_name.Length == 3)
+                    // An empty name means no monitor name was found. The manufacturer and
+                    // product code are used instead.
+                    if (dispInfo.nvid_name == "")
                     {
                         dispInfo.wind_name = i + ": " + theDevEDID.manufacturer + " " + theDevEDID.productCode;
                         dispInfo.nvid_name = dispInfo.wind_name;
@@ -1108,7 +1117,6 @@ namespace GALTETIX
             pipeMessage += ControlForm.disps_displayInformationList[nDispMapped].nvid_theHandle + " ";
             pipeMessage += ControlForm.disps_displayInformationList[nDispMapped].nvid_gpuHandle + " ";
             pipeMessage += ControlForm.disps_displayInformationList[nDispMapped].nvid_displayMask + " ";
-            pipeMessage += pipeMessage;
 
             PServer_Write.SendMessage(pipeMessage, PServer_Write.clientse);
             string oPipeMessage = "";
@@ -1230,6 +1238,9 @@ namespace GALTETIX
                         System.Threading.Thread.Sleep(500);
                         initialize();
                         System.Threading.Thread.Sleep(500);
+                        // The caller's hold on the mutex ends here, so callers do not release it
+                        // on "RE-INIT-COMPLETE".
+                        NvidiaPipeMutex.ReleaseMutex();
                         throw new Exception("RE-INIT-COMPLETE");
                     }
                     System.Threading.Thread.Yield();
@@ -1251,8 +1262,8 @@ namespace GALTETIX
         /// </summary>
         public static void parseDisplayForceMessage(string msg)
         {
-            displayForcePipe_noMessage = false;
             displayForcePipe_message = msg;
+            displayForcePipe_noMessage = false;
         }
 
         /// <summary>
@@ -1263,7 +1274,6 @@ namespace GALTETIX
         /// </summary>
         public static void parseDisplayForceMessage(byte[] msg)
         {
-            displayForcePipe_noMessage = false;
             displayForcePipe_message = "EDID";
             List<byte> b = new List<byte>();
             for (int i = 0; i < msg.Length; i += 2)
@@ -1276,6 +1286,7 @@ namespace GALTETIX
                 b.Add(b5);
             }
             msg_EDID = b.ToArray();
+            displayForcePipe_noMessage = false;
         }
         public static byte[] msg_NV_TIMING = new byte[1];
         /// <summary>
@@ -1284,7 +1295,6 @@ namespace GALTETIX
         /// </summary>
         public static void parseDisplayForceMessage_NV_TIMING(byte[] msg)
         {
-            displayForcePipe_noMessage = false;
             displayForcePipe_message = "NV_TIMING";
             List<byte> b = new List<byte>();
             for (int i = 0; i < msg.Length; i += 2)
@@ -1297,6 +1307,7 @@ namespace GALTETIX
                 b.Add(b5);
             }
             msg_NV_TIMING = b.ToArray();
+            displayForcePipe_noMessage = false;
         }
 
         /// <summary>

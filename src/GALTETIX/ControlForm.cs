@@ -172,6 +172,8 @@ namespace GALTETIX
             theSerialPort_InputString += buffer;
             if (theSerialPort_InputString.Contains("\0"))
             {
+                // As for TCP, the previous message is taken before this one replaces it.
+                while (messageAvailable) Thread.Sleep(10);
                 readMessage = theSerialPort_InputString.ToUpper().Replace("\0", "").Split('|').ToList();
                 theSerialPort_InputString = "";
                 messageAvailable = true;
@@ -247,8 +249,8 @@ namespace GALTETIX
                     while (messageAvailable) Thread.Sleep(10);
                     if (STATICS.receiveDRADARIOMessage(tcp_networkCommunicator, out tcp_receivedMessage))
                     {
-                        messageAvailable = true;
                         readMessage = tcp_receivedMessage;
+                        messageAvailable = true;
                         Thread.Yield();
                     }
                 }
@@ -789,6 +791,7 @@ namespace GALTETIX
 
                 if (DEBUGMESSAGES) MessageBox.Show("DEBUG MESSAGE begin windows init");
                 Boolean resetRequired = false;
+                int initAttempts = 0;
                 do
                 {
                     resetRequired = false;
@@ -798,7 +801,10 @@ namespace GALTETIX
                     }
                     catch
                     {
-                        resetRequired = true;
+                        // A failed attempt's displays are dropped, so a retry does not list them
+                        // twice; after ten failed attempts no display is listed.
+                        disps_displayInformationList.Clear();
+                        resetRequired = ++initAttempts < 10;
                     }
                 } while (resetRequired);
 
@@ -1726,7 +1732,7 @@ namespace GALTETIX
                     if (!useNetworkFile)
                         return true;
                 }
-                using (FileStream fstream = new FileStream(fileName, FileMode.OpenOrCreate))
+                using (FileStream fstream = new FileStream(fileName, FileMode.Create))
                 {
                     tcp_sendBytes = STATICS.createDRADARIOMessage("SYNCHRONIZE", new List<object>());
                     remote_sendMessage(tcp_sendBytes);
@@ -2393,7 +2399,7 @@ namespace GALTETIX
             FileInfo fff = new FileInfo(fileName);
             System.IO.Directory.CreateDirectory(fff.Directory.ToString());
             
-                using (FileStream fstream = new FileStream(fileName, FileMode.OpenOrCreate))
+                using (FileStream fstream = new FileStream(fileName, FileMode.Create))
                 {
 
 

@@ -317,7 +317,7 @@ namespace GALTETIX
         #region Functions
         /// <summary>
         /// Rebuilds devices and rawEDIDs from scratch, one adapter per pass, until
-        /// EnumDisplayDevices returns 0 or any step throws. An adapter is kept only if it or its
+        /// EnumDisplayDevices returns 0 or cannot be called. An adapter is kept only if it or its
         /// first monitor is attached to the desktop and the monitor has an EDID value in the
         /// registry.
         /// </summary>
@@ -360,19 +360,22 @@ namespace GALTETIX
                         {
                             // Takes the second '#'-separated segment of the interface name, for
                             // example "\\?\DISPLAY#ABC1234#..." gives "ABC1234". An ID with no '#'
-                            // throws here and ends the whole enumeration.
+                            // throws here and passes over this adapter.
                             string deviceID = dd.DeviceID.Split('#')[1];
                             string deviceKey = "SYSTEM\\CurrentControlSet\\Enum\\DISPLAY\\" + deviceID;
 
                             ControlForm.debug_addDebugMessage("Searching registry at: " + deviceKey);
                             RegistryKey regKey = Registry.LocalMachine.OpenSubKey(deviceKey);
+                            RegistryKey modelKey = regKey;
                         
-                            // Only the first instance subkey is read, so a monitor model with
-                            // several registry instances always gets the EDID of whichever is
-                            // listed first.
-                            regKey = regKey.OpenSubKey(regKey.GetSubKeyNames()[0] + "\\Device Parameters");
+                            // The instance subkey is the third segment of the interface name, so a
+                            // monitor model with several registry instances gets the EDID of the
+                            // one attached.
+                            regKey = regKey.OpenSubKey(dd.DeviceID.Split('#')[2] + "\\Device Parameters");
+                            modelKey.Close();
                             
                             byte[] rawEDIDbytes = (byte[])regKey.GetValue("EDID");
+                            regKey.Close();
                             
                             List<byte> rawEDIDlist = new List<byte>();
                             rawEDIDlist.AddRange( rawEDIDbytes );
@@ -393,12 +396,12 @@ namespace GALTETIX
                             ControlForm.debug_addDebugMessage("\t\tAdded device: " + dd.DeviceName + " Attached to: " + dd.DeviceString);
                         }
                     }
-                } catch (Exception)
+                } catch (Exception e)
                 {
-                    // Any failure, such as a missing registry key or EDID value, stops enumeration
-                    // for all remaining adapters, not just this one.
+                    // A failure such as a missing registry key or EDID value passes over this
+                    // adapter only; a display API that cannot be called ends the enumeration.
                     ControlForm.debug_addDebugMessage("Exception during initialization");
-                    end = true;
+                    end = end || e is TypeLoadException;
                 }
                 devNum++;
             }
@@ -436,6 +439,7 @@ namespace GALTETIX
                 {
                     try{
                         DeviceMode newDM = new DeviceMode();
+                        newDM.dmSize = (short)Marshal.SizeOf(typeof(DeviceMode));
                         // modeNum starts at 0, so the first call passes -1, which asks for the
                         // current settings; later calls walk the mode list from 0. A zero return
                         // marks the end, and that mode is never added.
@@ -497,10 +501,10 @@ namespace GALTETIX
         public static DISP_CHANGE applyResolution(string windowsName, DeviceMode newRes)
         {
 
-            // These flag bits are passed unchanged to ChangeDisplaySettingsEx.
+            // Only this flag bit is passed to ChangeDisplaySettingsEx; the set-primary flag (0x10)
+            // is not, so forcing a mode leaves the primary display as it is.
             uint setBits = 
-                (uint)0x00000010 |
-                0x20000000;
+                (uint)0x20000000;
 
             // A 59 Hz mode is requested as 60 Hz; no other frequency is altered.
             if (newRes.dmDisplayFrequency == 59) newRes.dmDisplayFrequency = 60;
