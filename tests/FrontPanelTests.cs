@@ -102,6 +102,7 @@ namespace GALTETIX.Tests
             panel.redraw();
             Assert.Equal("System", panel._categoryText);
             Assert.Equal("Detect Displays", panel._detailText);
+            panel.setBusy(true); // stops its scroll timers
         }
 
         /// <summary>

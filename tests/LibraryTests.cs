@@ -115,8 +115,11 @@ namespace GALTETIX.Tests
         [Fact]
         public void TcpCommunicatorCarriesAMessageEachWayOverLoopback()
         {
-            var listen = new TCPCommunicator(TCPCommunicator.LISTEN);
             var client = new TCPCommunicator(TCPCommunicator.CLIENT);
+            // Nothing listens yet; a listener is no client.
+            Assert.Equal(-1, client.client_awaitConnection("localhost"));
+            var listen = new TCPCommunicator(TCPCommunicator.LISTEN);
+            Assert.Equal(-1, listen.client_awaitConnection("localhost"));
             try
             {
                 client.client_awaitConnection("localhost");
@@ -124,7 +127,8 @@ namespace GALTETIX.Tests
                 Assert.True(listen.connectionMade);
                 Assert.True(client.localConnection);
 
-                client.client_writeToStream(STATICS.createDRADARIOMessage("PING", new List<object>()));
+                // Two messages in one write: each is taken in turn.
+                client.client_writeToStream(STATICS.createDRADARIOMessage("PING", new List<object>()).Concat(STATICS.createDRADARIOMessage("ENUMERATE", new List<object> { "DISPLAYS" })).ToList());
                 List<string> received;
                 Assert.True(STATICS.receiveDRADARIOMessage(listen, out received));
                 Assert.Equal(new[] { "PING" }, received);
@@ -134,6 +138,14 @@ namespace GALTETIX.Tests
                 int n = 0;
                 client.client_readFromStream(reply, ref n);
                 Assert.Equal(new[] { "ACK" }, STATICS.parseDRADARIOMessage(reply));
+
+                listen.listen_writeToStream(new List<byte> { 0 });
+                for (int i = 0; i < 100 && client.client_dataAvailable() != 1; i++) Thread.Sleep(20);
+                Assert.Equal(1, client.client_dataAvailable());
+
+                client.client_closeConnection();
+                Assert.True(STATICS.receiveDRADARIOMessage(listen, out received));
+                Assert.Equal(new[] { "ENUMERATE", "DISPLAYS" }, received);
             }
             finally
             {

@@ -49,10 +49,7 @@ namespace GALTETIX.Tests
             process = Process.Start(start);
             if (!connect) return;
             for (int i = 0; i < 200 && !client.connectionMade; i++)
-            {
-                try { client.client_awaitConnection("localhost"); }
-                catch { Thread.Sleep(100); }
-            }
+                if (client.client_awaitConnection("localhost") != 2) Thread.Sleep(100);
             Expect("ACK", Request("PING"));
         }
 

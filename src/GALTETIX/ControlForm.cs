@@ -170,12 +170,13 @@ namespace GALTETIX
             String buffer = sp.ReadExisting();
 
             theSerialPort_InputString += buffer;
-            if (theSerialPort_InputString.Contains("\0"))
+            while (theSerialPort_InputString.Contains("\0"))
             {
-                // As for TCP, the previous message is taken before this one replaces it.
+                // As for TCP, the previous message is taken before this one replaces it, and each
+                // message that came in the same chunk is taken in turn.
                 while (messageAvailable) Thread.Sleep(10);
-                readMessage = theSerialPort_InputString.ToUpper().Replace("\0", "").Split('|').ToList();
-                theSerialPort_InputString = "";
+                readMessage = theSerialPort_InputString.ToUpper().Split('\0').First().Split('|').ToList();
+                theSerialPort_InputString = theSerialPort_InputString.Substring(theSerialPort_InputString.IndexOf('\0') + 1);
                 messageAvailable = true;
             }
         }

@@ -103,6 +103,7 @@ namespace GALTETIX_GUI
       {
         TCPCommunicator connection = new TCPCommunicator(TCPCommunicator.CLIENT);
         connection.client_awaitConnection("localhost");
+        if (!connection.connectionMade) throw new InvalidOperationException("No connection to the DRADARIO unit.");
         lock (_connectionLock)
         {
           _connection = connection;

@@ -11,6 +11,10 @@
 
 int main(void)
 {
+    /* The pipe hands on every descriptor of the program, its TCP listener among them; a card
+     * keeps none of them, so a new program can listen on that port once this one has ended. */
+    for (int fd = 3; fd < 1024; fd++)
+        close(fd);
     const char *path = getenv("SIMULATED_SOUNDCARD");
     FILE *out = fopen(path && *path ? path : "/dev/null", "ab");
     char block[8820];

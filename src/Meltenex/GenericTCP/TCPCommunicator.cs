@@ -86,32 +86,37 @@ namespace Meltenex.GenericTCP
          ***/
         public int client_awaitConnection(string IP)
         {
-            // This runs before the mode check, so on a non-client instance TCPClient is null and
-            // this line throws.
-            this.TCPClient.ReceiveTimeout = 1000;
             if ((this.communicatorType != CLIENT) || (this.connectionMade != false))
                 return ERROR;
 
-            // The loopback branch is outside the try block, so a refused connection throws instead
-            // of returning ERROR.
+            // A refused connection, or a closed instance, returns ERROR as the other branch does.
             if (IP.ToLower() == "localhost" || IP == "127.0.0.1")
             {
-                this.TCPClient.Connect(IPAddress.Loopback, this.port);
-                this.stream = this.TCPClient.GetStream();
-                this.connectionMade = true;
-                System.Net.EndPoint localEP = this.TCPClient.Client.LocalEndPoint;
-                if (localEP.ToString().Contains("127.0.0.1"))
-                    this.localConnection = true;
-                else
-                    this.localConnection = false;
-                return OK;
+                try
+                {
+                    this.TCPClient.ReceiveTimeout = 1000;
+                    this.TCPClient.Connect(IPAddress.Loopback, this.port);
+                    this.stream = this.TCPClient.GetStream();
+                    this.connectionMade = true;
+                    System.Net.EndPoint localEP = this.TCPClient.Client.LocalEndPoint;
+                    if (localEP.ToString().Contains("127.0.0.1"))
+                        this.localConnection = true;
+                    else
+                        this.localConnection = false;
+                    return OK;
+                }
+                catch (Exception exp)
+                {
+                    return ERROR;
+                }
             }
             else
             {
                 try
                 {
                     List<IPAddress> arrIP = new List<IPAddress>();
-                    this.acquireIPAddress(arrIP, IP);
+                    // An ARP table that cannot be read leaves the literal address to be used.
+                    try { this.acquireIPAddress(arrIP, IP); } catch { }
                     this.TCPClient.ReceiveTimeout = 1000;
                     this.TCPClient.SendTimeout = 1000;
                     List<byte> ipSeparated = new List<byte>();
@@ -132,8 +137,9 @@ namespace Meltenex.GenericTCP
                     IPAddress returnIP = new IPAddress(ipSeparated.ToArray());
                     try
                     {
-                        // The first ARP match wins over the literal address.
-                        returnIP = arrIP[0];
+                        // The ARP entry of exactly this address wins over the literal address; an
+                        // address that only starts with it, such as .10 for .1, is passed over.
+                        returnIP = arrIP.First(a => a.ToString() == IP);
                     }
                     catch { }
 
@@ -233,9 +239,8 @@ namespace Meltenex.GenericTCP
 			if ((this.communicatorType != CLIENT) || (this.connectionMade != true))
 				return ERROR;
 
-			// Returns TRUE only when at least two bytes are waiting. A single pending byte reports
-			// FALSE.
-			if (!(this.TCPClient.Available > 1)){
+			// Returns TRUE when at least one byte is waiting.
+			if (!(this.TCPClient.Available > 0)){
 				return FALSE;
 			}
 
@@ -305,6 +310,8 @@ namespace Meltenex.GenericTCP
 			{
 				// Never blocks. When nothing is pending it returns FALSE, so callers must poll.
 				if (this.TCPListen.Pending()){
+					// The previous connection, if any, is closed before the new one replaces it.
+					this.uninitializeClient();
 					this.TCPClient = this.TCPListen.AcceptTcpClient();
 				}
 				else return FALSE;
@@ -357,7 +364,7 @@ namespace Meltenex.GenericTCP
 			catch (Exception exp)
 			{
 				// Unlike the client read, a failure here clears connectionMade. The listener stays
-				// active but the stream is kept, so a new accept is allowed.
+				// active and the stream is kept until a new accept closes it.
 				this.connectionMade = false;
 				return ERROR;
 			}
@@ -407,6 +414,8 @@ namespace Meltenex.GenericTCP
 
         public bool connectionMade = false;
         public bool localConnection = false;
+        /* Text read after the last message taken, kept for the next one */
+        public string unreadMessages = "";
         /* Now, public member variables */
         public int communicatorType = -10;
         /* Listen mode to open up the TCP stream. That is a simple socket as well */

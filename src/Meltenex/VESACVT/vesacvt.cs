@@ -11,7 +11,7 @@ namespace Meltenex.VESACVT {
         }
 
         /// <summary>
-        /// Shared by every call and every caller.
+        /// Shared by every call and every caller; each call starts it afresh.
         /// </summary>
         public static readonly System.IO.StringWriter STRINGOUT_VERBOSE = new System.IO.StringWriter();
         
@@ -83,7 +83,7 @@ namespace Meltenex.VESACVT {
 
         public static VESACVT.TIMINGRESULT calculateTiming(int h_pixels, int v_lines, float freq, bool interlaced, bool reduced_blank = true, bool margins = false)
         {
-            STRINGOUT_VERBOSE.Flush();
+            STRINGOUT_VERBOSE.GetStringBuilder().Clear();
             double h_blank;
             double h_period_est;
             double v_sync;
@@ -272,10 +272,9 @@ namespace Meltenex.VESACVT {
                 print_value(15, "[ACT PIXEL FREQ]", pixel_freq);
             }
             int j;
-            // Uses the unrounded clock, so in reduced-blanking mode the field rate below comes
-            // back equal to the requested rate, apart from floating-point error. Example: 138.6528
-            // MHz / 2080 pixels gives 66.66 kHz, and 66.66 kHz / 1111 lines gives 60 Hz.
-            double h_freq = (1000 * pixel_freq_norounding / total_pixels);
+            // Uses the clock as rounded to its 0.05 MHz step, as returned. Example: 138.65 MHz /
+            // 2080 pixels gives 66.66 kHz, and 66.66 kHz / 1111 lines gives 59.999 Hz.
+            double h_freq = (1000 * pixel_freq / total_pixels);
             // Step numbers differ because the normal mode logs two more steps before this one.
             print_value(j = reduced_blank ? 14 : 16, "[ACT H FREQ]", h_freq);
             j++;

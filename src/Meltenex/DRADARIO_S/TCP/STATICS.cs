@@ -38,12 +38,13 @@ namespace Meltenex.DRADARIO_S.TCP
 
         public static bool receiveDRADARIOMessage(Meltenex.GenericTCP.TCPCommunicator tcpC, out List<string> message)
         {
-            string messageRecievedSoFar = "";
+            string messageRecievedSoFar = tcpC.unreadMessages;
 
             int numBytes;
             List<byte> buffer;
             System.Text.ASCIIEncoding encoding;
-            // Reads until a NUL arrives. A zero-byte read returns false with a null message and
+            // Reads until a NUL arrives, starting from what an earlier read brought after its
+            // message. A zero-byte read returns false with a null message, drops that text and
             // clears connectionMade.
             while (!(messageRecievedSoFar.Contains('\0')))
             {
@@ -53,6 +54,7 @@ namespace Meltenex.DRADARIO_S.TCP
                 if (numBytes == 0)
                 {
                     message = null;
+                    tcpC.unreadMessages = "";
                     tcpC.connectionMade = false;
                     return false;
                 }
@@ -63,8 +65,9 @@ namespace Meltenex.DRADARIO_S.TCP
                 }
             }
 
-            // Text after the first NUL is discarded, including any next message read in the same
-            // chunk.
+            // Text after the first NUL, such as the next message read in the same chunk, is kept
+            // for the next call.
+            tcpC.unreadMessages = messageRecievedSoFar.Substring(messageRecievedSoFar.IndexOf('\0') + 1);
             message = messageRecievedSoFar.ToUpper().Split('\0').First().Split('|').ToList();  return true;
         }
         
