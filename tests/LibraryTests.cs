@@ -119,9 +119,9 @@ namespace GALTETIX.Tests
             // Nothing listens yet; a listener is no client.
             Assert.Equal(-1, client.client_awaitConnection("localhost"));
             var listen = new TCPCommunicator(TCPCommunicator.LISTEN);
-            Assert.Equal(-1, listen.client_awaitConnection("localhost"));
             try
             {
+                Assert.Equal(-1, listen.client_awaitConnection("localhost"));
                 client.client_awaitConnection("localhost");
                 for (int i = 0; i < 100 && listen.listen_awaitConnection() != 2; i++) Thread.Sleep(50);
                 Assert.True(listen.connectionMade);

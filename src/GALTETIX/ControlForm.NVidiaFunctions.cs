@@ -26,7 +26,6 @@ namespace GALTETIX
         {
             // The one mutex is kept across restarts: the thread restarting from awaitPipeMessage
             // already holds it, and threads waiting on it go on once the restart lets go of it.
-            NvidiaPipeMutex = NvidiaPipeMutex ?? new System.Threading.Mutex();
             NvidiaPipeMutex.WaitOne();
             try
             {
