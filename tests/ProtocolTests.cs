@@ -210,6 +210,11 @@ namespace GALTETIX.Tests
                 int second = displays.FindIndex(v => v.StartsWith("2: "));
                 Assert.Equal(new[] { "TRUE", "WINDOWS", "WINDOWS", "1280", "1024", "60", "32", "BITMAP", "BITMAPS\\UPDATE.BMP", "FALSE" }, displays.Skip(2).Take(10));
                 Assert.Equal(new[] { "TRUE", "NVIDIA", "NVIDIA", "640", "480", "60", "32", "PROGRESSIVE", "AUTO", "VIDEO", "VIDEOS\\CLIP.AVI" }, displays.Skip(second + 1).Take(11));
+                // A bitmap that cannot be decoded is logged.
+                File.WriteAllText(Path.Combine(RunningProgram.Folder, "BITMAPS", "BROKEN.BMP"), "not a bitmap");
+                Ok("UPDATE", "1", "BITMAP", "BITMAPS\\BROKEN.BMP", "FALSE");
+                Ok("FORCE");
+                Assert.Contains("Error loading bitmap " + Path.Combine(RunningProgram.Folder, "BITMAPS", "BROKEN.BMP"), File.ReadAllText(Path.Combine(RunningProgram.Folder, "_DEBUG", "ERROR.VPLOG")));
                 Ok("UPDATE", "1", "GENERATED", "DETAILS");
                 Ok("FORCE");
                 Assert.Equal("GENERATED", Ok("ENUMERATE", "DISPLAYS")[9]);
@@ -217,6 +222,7 @@ namespace GALTETIX.Tests
             finally
             {
                 File.Delete(Path.Combine(RunningProgram.Folder, "BITMAPS", "UPDATE.BMP"));
+                File.Delete(Path.Combine(RunningProgram.Folder, "BITMAPS", "BROKEN.BMP"));
             }
         }
 

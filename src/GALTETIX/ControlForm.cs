@@ -94,6 +94,8 @@ namespace GALTETIX
         public static Boolean nvidiaAvailable = false;
 
         private Boolean messageAvailable = false;
+        // Held while a transport waits for the previous message to be taken and stores its own.
+        private readonly object messageLock = new object();
 
         // ======================================
         // NETWORK
@@ -174,10 +176,13 @@ namespace GALTETIX
             {
                 // As for TCP, the previous message is taken before this one replaces it, and each
                 // message that came in the same chunk is taken in turn.
-                while (messageAvailable) Thread.Sleep(10);
-                readMessage = theSerialPort_InputString.ToUpper().Split('\0').First().Split('|').ToList();
-                theSerialPort_InputString = theSerialPort_InputString.Substring(theSerialPort_InputString.IndexOf('\0') + 1);
-                messageAvailable = true;
+                lock (messageLock)
+                {
+                    while (messageAvailable) Thread.Sleep(10);
+                    readMessage = theSerialPort_InputString.ToUpper().Split('\0').First().Split('|').ToList();
+                    theSerialPort_InputString = theSerialPort_InputString.Substring(theSerialPort_InputString.IndexOf('\0') + 1);
+                    messageAvailable = true;
+                }
             }
         }
 
@@ -250,8 +255,13 @@ namespace GALTETIX
                     while (messageAvailable) Thread.Sleep(10);
                     if (STATICS.receiveDRADARIOMessage(tcp_networkCommunicator, out tcp_receivedMessage))
                     {
-                        readMessage = tcp_receivedMessage;
-                        messageAvailable = true;
+                        // An RS232 message may have come in during the read: it is taken first.
+                        lock (messageLock)
+                        {
+                            while (messageAvailable) Thread.Sleep(10);
+                            readMessage = tcp_receivedMessage;
+                            messageAvailable = true;
+                        }
                         Thread.Yield();
                     }
                 }

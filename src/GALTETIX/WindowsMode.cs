@@ -529,24 +529,27 @@ namespace GALTETIX
                 return false;
 
             bool nvidiaFound = false;
-            System.Management.ManagementObjectSearcher searcher
-                = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_VideoController");
-            ControlForm.debug_addDebugMessage("Searching through management objects for video controller configuration...");
-            string DisplayName = "";
-            // The match is case-insensitive on each controller's Description, and one matching
-            // controller is enough. A null Description would throw at ToString.
-            foreach (System.Management.ManagementObject mo in searcher.Get())
+            using (System.Management.ManagementObjectSearcher searcher
+                = new System.Management.ManagementObjectSearcher("SELECT * FROM Win32_VideoController"))
+            using (System.Management.ManagementObjectCollection videoControllers = searcher.Get())
             {
-                foreach (System.Management.PropertyData property in mo.Properties)
+                ControlForm.debug_addDebugMessage("Searching through management objects for video controller configuration...");
+                string DisplayName = "";
+                // The match is case-insensitive on each controller's Description, and one matching
+                // controller is enough. A null Description would throw at ToString.
+                foreach (System.Management.ManagementObject mo in videoControllers)
                 {
-                    if (property.Name == "Description")
+                    foreach (System.Management.PropertyData property in mo.Properties)
                     {
-                        ControlForm.debug_addDebugMessage("\tFound Management object: " + property.Value.ToString());
-                        DisplayName = property.Value.ToString();
-                        if (DisplayName.ToLower().Contains("nvidia"))
+                        if (property.Name == "Description")
                         {
-                            ControlForm.debug_addDebugMessage("\t\tNVidia Card Connected");
-                            nvidiaFound = true;
+                            ControlForm.debug_addDebugMessage("\tFound Management object: " + property.Value.ToString());
+                            DisplayName = property.Value.ToString();
+                            if (DisplayName.ToLower().Contains("nvidia"))
+                            {
+                                ControlForm.debug_addDebugMessage("\t\tNVidia Card Connected");
+                                nvidiaFound = true;
+                            }
                         }
                     }
                 }

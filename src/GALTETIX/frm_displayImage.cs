@@ -248,13 +248,13 @@ namespace GALTETIX
                 this.pb_image.Location = this.Location;
                 this.pb_image.Show();
             }
-            catch (OutOfMemoryException)
+            catch (OutOfMemoryException) when (!retried)
             {
                 GC.Collect();
                 // Retries once after a forced collection, because Image.FromFile can also throw
-                // OutOfMemoryException for a file it cannot decode; the retried flag keeps an
-                // unreadable file from recursing forever.
-                if (!retried) setImage(fi, true);
+                // OutOfMemoryException for a file it cannot decode; on the retry that is handled
+                // below like any other error.
+                setImage(fi, true);
             }
             catch (Exception e)
             {

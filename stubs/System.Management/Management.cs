@@ -40,7 +40,17 @@ namespace System.Management
         }
     }
 
-    public class ManagementObjectSearcher
+    /// <summary>
+    /// A query's objects; it holds nothing to release.
+    /// </summary>
+    public class ManagementObjectCollection : List<ManagementObject>, IDisposable
+    {
+        internal ManagementObjectCollection(IEnumerable<ManagementObject> objects) : base(objects) { }
+
+        public void Dispose() { }
+    }
+
+    public class ManagementObjectSearcher : IDisposable
     {
         private readonly string query;
 
@@ -58,19 +68,21 @@ namespace System.Management
         /// Only "SELECT * FROM class" is understood; a class the machine does not describe gives
         /// no objects.
         /// </summary>
-        public List<ManagementObject> Get()
+        public ManagementObjectCollection Get()
         {
             string wmiClass = query.Split(' ').Last();
             SimulatedMachine machine = SimulatedMachine.Load();
             switch (wmiClass.ToUpperInvariant())
             {
                 case "WIN32_VIDEOCONTROLLER":
-                    return machine.Adapters.Select(a => new ManagementObject("Description", a)).ToList();
+                    return new ManagementObjectCollection(machine.Adapters.Select(a => new ManagementObject("Description", a)));
                 case "WIN32_SERIALPORT":
-                    return machine.SerialPorts.Select(s => new ManagementObject("Name", s)).ToList();
+                    return new ManagementObjectCollection(machine.SerialPorts.Select(s => new ManagementObject("Name", s)));
                 default:
-                    return new List<ManagementObject>();
+                    return new ManagementObjectCollection(new ManagementObject[0]);
             }
         }
+
+        public void Dispose() { }
     }
 }
