@@ -100,7 +100,7 @@ namespace GALTETIX
         // ======================================
         // NETWORK
         // ======================================
-        Meltenex.GenericTCP.TCPCommunicator tcp_networkCommunicator = new Meltenex.GenericTCP.TCPCommunicator(10);
+        Meltenex.GenericTCP.TCPCommunicator tcp_networkCommunicator = new Meltenex.GenericTCP.TCPCommunicator(TCPCommunicator.LISTEN);
         ASCIIEncoding tcp_byteEncoder = new ASCIIEncoding();
         List<byte> tcp_sendBytes = new List<byte>();
         List<byte> tcp_receiveBytes = new List<byte>();
@@ -200,7 +200,7 @@ namespace GALTETIX
                 }
                 catch { }
 
-                if (tcp_networkCommunicator.communicatorType != 10)
+                if (tcp_networkCommunicator.communicatorType != TCPCommunicator.LISTEN)
                     continue;
 
                 debug_addDebugMessage("Awaiting Connection...");

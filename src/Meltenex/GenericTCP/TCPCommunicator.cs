@@ -298,7 +298,7 @@ namespace Meltenex.GenericTCP
 		}
 
 		public System.Net.EndPoint listen_getEndPoint(){
-			return (System.Net.EndPoint)this.TCPListen.LocalEndpoint;
+			return this.TCPListen.LocalEndpoint;
 		}
 
 		/* listen_awaitConnection waits the incoming connections from hosts. client side is given a port where
@@ -317,7 +317,7 @@ namespace Meltenex.GenericTCP
 				else return FALSE;
 				this.stream = this.TCPClient.GetStream();
 				this.connectionMade = true;
-				System.Net.EndPoint localEP = (System.Net.EndPoint)this.TCPClient.Client.LocalEndPoint;
+				System.Net.EndPoint localEP = this.TCPClient.Client.LocalEndPoint;
 				if (localEP.ToString().Contains("127.0.0.1"))
 					this.localConnection = true;
 				else
@@ -417,7 +417,7 @@ namespace Meltenex.GenericTCP
         /* Text read after the last message taken, kept for the next one */
         public string unreadMessages = "";
         /* Now, public member variables */
-        public int communicatorType = -10;
+        public int communicatorType = UNINITIALIZED;
         /* Listen mode to open up the TCP stream. That is a simple socket as well */
         private TcpListener TCPListen = null;
         /* TCPClient object to transfer and receive data trough TCP stream using socket. */
@@ -439,10 +439,10 @@ namespace Meltenex.GenericTCP
             this.uninitializeTCPCommunicator();
             switch (TCPCommunicatorType)
             {
-                case 10:
+                case LISTEN:
                     this.initializeListen();
                     return OK;
-                case 11:
+                case CLIENT:
                     this.initializeClient();
                     return OK;
                 default:

@@ -33,7 +33,7 @@ namespace Meltenex.DRADARIO_S.TCP
 
             // ASCIIEncoding replaces characters outside ASCII with '?'.
             System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
-            List<byte> messageInBytes; messageInBytes = encoding.GetBytes(message).ToList();  return messageInBytes;
+            return encoding.GetBytes(message).ToList();
         }
 
         public static bool receiveDRADARIOMessage(Meltenex.GenericTCP.TCPCommunicator tcpC, out List<string> message)
@@ -74,9 +74,7 @@ namespace Meltenex.DRADARIO_S.TCP
         public static List<string> parseDRADARIOMessage(List<byte> messageBytes)
         {
             
-            System.Text.ASCIIEncoding encoding;
-            encoding = new System.Text.ASCIIEncoding();
-            
+            System.Text.ASCIIEncoding encoding = new System.Text.ASCIIEncoding();
             var s = encoding.GetString(messageBytes.ToArray());
 
             // Same rule as the network read: upper-case, keep text up to the first NUL, split on
