@@ -455,7 +455,7 @@ namespace GALTETIX
             this.button_reinitialize.TabIndex = 5;
             this.button_reinitialize.Text = "Re-&Initialize DRADARIO";
             this.button_reinitialize.UseVisualStyleBackColor = true;
-            this.button_reinitialize.Click += new System.EventHandler(this.button1_Click);
+            this.button_reinitialize.Click += new System.EventHandler(this.button_reinitialize_Click);
             // 
             // timer_autoGUI
             // 
@@ -707,7 +707,6 @@ namespace GALTETIX
 
         private void LCDServerOutput(object o, DataReceivedEventArgs d)
         {
-            Int32 ignored = 0;
             if (d.Data == null) return;
             if (fpgui.isInScrollMenu) reactToButtonPressScrollMenu(d.Data);
             else reactToButtonPress(d.Data);
@@ -715,8 +714,6 @@ namespace GALTETIX
 
         private void preventDuplicateInstance()
         {
-            Process[] Processes;
-            Processes = Process.GetProcesses();
             String thisprocessname = Process.GetCurrentProcess().ProcessName;
             if ((from p in Process.GetProcesses()
                  where (p.ProcessName == thisprocessname) || (p.ProcessName == thisprocessname.Split('.').First())
@@ -762,10 +759,8 @@ namespace GALTETIX
             else
             {
                 if (DEBUGMESSAGES) MessageBox.Show("DEBUG MESSAGE clear di list");
-                foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList)
+                foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
                 {
-                    GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
-
                     Cursor.Show();
                     debug_addDebugMessage("Closing current displays.");
                     if (displayInformation.displayForm.InvokeRequired)
@@ -832,10 +827,8 @@ namespace GALTETIX
 
                 if (mosaicMode) 
                 {
-                    foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList) 
+                    foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList) 
                     {
-                        GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
-
                         for (int i = 0; i < displayInformation.supportedTimings.Count; i++) 
                         {
                             WindowsMode.DeviceMode mode = displayInformation.supportedTimings[i];
@@ -851,13 +844,12 @@ namespace GALTETIX
                 {
                     if (NO_GUI)
                     {
-                        foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList)
+                        foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
                         {
-                            GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
                             displayInformation.forceMode_update = FORCEMODE.DEFINED;
                             try
                             {
-                                displayInformation.forceStructure_update = new GALTETIX.STRUCTS.FORCESTRUCTURE_NVIDIA(displayInformation.preferredTiming.dmPelsWidth.ToString(), displayInformation.preferredTiming.dmPelsHeight.ToString(), displayInformation.preferredTiming.dmDisplayFrequency.ToString(), displayInformation.preferredTiming.dmBitsPerPel.ToString(), displayInformation.preferredTiming.isInterlaced().ToString().ToUpper() == "TRUE" ? "INTERLACED" : "PROGRESSIVE", "AUTO");
+                                displayInformation.forceStructure_update = new GALTETIX.STRUCTS.FORCESTRUCTURE_NVIDIA(displayInformation.preferredTiming.dmPelsWidth.ToString(), displayInformation.preferredTiming.dmPelsHeight.ToString(), displayInformation.preferredTiming.dmDisplayFrequency.ToString(), displayInformation.preferredTiming.dmBitsPerPel.ToString(), displayInformation.preferredTiming.isInterlaced() ? "INTERLACED" : "PROGRESSIVE", "AUTO");
                             }
                             catch
                             {
@@ -893,10 +885,8 @@ namespace GALTETIX
 
         internal void fpgui_setFrontPanelDisplayInfo() 
         {
-            foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList)
+            foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
             {
-                GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
-
                 displayInformation.updateFrontPanelGUI(displayInformation.isDisabled);
 
             }
@@ -928,11 +918,8 @@ namespace GALTETIX
             int displayInformationCounter = 0;
 
             //for each pair of device, display modes
-            foreach (var displayPair in WindowsMode.devicesAndModes)
+            foreach (WindowsMode.DisplaySet ds in WindowsMode.devicesAndModes)
             {
-                //get the device, list of modes supported
-                WindowsMode.DisplaySet ds = displayPair;
-
                 //initialize dradario display information
                 GALTETIX.STRUCTS.DISPLAYINFO newDisplayInfo = new GALTETIX.STRUCTS.DISPLAYINFO();
                 newDisplayInfo.isDisabled = true;
@@ -988,7 +975,6 @@ namespace GALTETIX
                 VESA_FullEDID fullEDID = new VESA_FullEDID();
                 fullEDID.setRawEDID(edidToProcess);
 
-                List<Boolean> deviceMatches = new List<bool>();
                 List<WindowsMode.DeviceMode> devModesList = new List<WindowsMode.DeviceMode>();
                 WindowsMode.DeviceMode preferredMode = new WindowsMode.DeviceMode();
 
@@ -1029,11 +1015,6 @@ namespace GALTETIX
                 NVidiaHandle.addDetailedTimings(fullEDID, devModesList, out preferredMode);
 
 
-                foreach (WindowsMode.DeviceMode test in devModesList)
-                    deviceMatches.Add(false);
-
-                int totalMatches = deviceMatches.Count;
-
                 //Populate at least one mode
                 if (devModesList.Count == 0)
                 {
@@ -1053,9 +1034,8 @@ namespace GALTETIX
 
         private void setScreens() 
         {
-            foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList) 
+            foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList) 
             { 
-                GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
                 String dradarioName = displayInformation.wind_screenName;
 
                 foreach (Screen screen in System.Windows.Forms.Screen.AllScreens) 
@@ -1794,9 +1774,8 @@ namespace GALTETIX
             toggle_screensToggledOn = true;
             bool didAllSucceed = true; 
 
-            foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList)
+            foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
             {
-                GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
                 //Force the given forced timing from network
                 if (!displayInformation.force_forceSelf()) 
                 {
@@ -1804,9 +1783,8 @@ namespace GALTETIX
                 }
             }
 
-            foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList) 
+            foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList) 
             {
-                GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
                 //Add a delay for the mode to be set, then redraw
                 System.Threading.Thread.Sleep(100);
                 displayInformation.redrawSelf();
@@ -1873,10 +1851,8 @@ namespace GALTETIX
                 parameters.Remove(displayName);
                 displayName = displayName.ToUpper();
 
-                foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList)
+                foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
                 {
-                    GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
-
                     if (displayInformation.nvid_name[0] == displayName[0] || displayInformation.wind_name[0] == displayName[0])
                     {
                         //get command
@@ -1958,9 +1934,9 @@ namespace GALTETIX
                             case "GENERATED":
                                 string pattern = parameters[0];
                                 parameters.Remove(pattern);
-                                GALTETIX.STRUCTS.PATTERNSTRUCTURE_GENERATED patternGeneratedSpize =
+                                GALTETIX.STRUCTS.PATTERNSTRUCTURE_GENERATED patternGenerated =
                                     new GALTETIX.STRUCTS.PATTERNSTRUCTURE_GENERATED(pattern);
-                                displayInformation.updatePatternMode(PATTERNMODE.GENERATED, patternGeneratedSpize);
+                                displayInformation.updatePatternMode(PATTERNMODE.GENERATED, patternGenerated);
                                 break;
 
                             case "BITMAP":
@@ -2047,10 +2023,8 @@ namespace GALTETIX
                 {
                     case "DISPLAYS":
                         List<object> displayvalues = new List<object>();
-                        foreach (GALTETIX.STRUCTS.DISPLAYINFO DRADARIODispInfo in disps_displayInformationList)
+                        foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
                         {
-                            GALTETIX.STRUCTS.DISPLAYINFO displayInformation = DRADARIODispInfo;
-
                             displayInformation.addDisplayEnumToList(displayvalues);
                         }
                         enumeratedValues = displayvalues;
@@ -2183,11 +2157,10 @@ namespace GALTETIX
         private void addSupportedEnumToList(String displayName, List<object> enumValues) 
         {
             Boolean foundDisplay = false;
-            foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList)
+            foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
             {
                 try
                 {
-                    GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
                     if (displayInformation.wind_name[0] == displayName[0] || displayInformation.nvid_name[0] == displayName[0])
                     {
                         displayInformation.addSupportedEnumToList(enumValues);
@@ -2202,11 +2175,10 @@ namespace GALTETIX
 
         private void addEDIDToList(String displayName, List<object> enumValues) 
         {
-            foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList)
+            foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
             {
                 try
                 {
-                    GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
                     if (displayInformation.wind_name.ToUpper() == displayName || displayInformation.nvid_name.ToUpper() == displayName.ToUpper())
                     {
                         displayInformation.addEDIDToList(enumValues);
@@ -2285,10 +2257,8 @@ namespace GALTETIX
         /// </summary>
         private static void showAllScreens() 
         {
-            foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList)
+            foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
             {
-                GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
-
                 try
                 {
                     System.Threading.Thread.Sleep(100);
@@ -2309,9 +2279,8 @@ namespace GALTETIX
         /// </summary>
         private static void hideAllScreens() 
         {
-            foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList)
+            foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
             {
-                GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
                 try
                 {
                     displayInformation.displayForm.hideSelf();
@@ -2331,9 +2300,8 @@ namespace GALTETIX
         {
             if (!theControlForm.toggleDisplay_enabled) return;
             toggle_screensToggledOn = !toggle_screensToggledOn;
-            foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList)
+            foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
             {
-                GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
                 if (displayInformation.isDisabled)
                 {
                     continue;
@@ -2407,8 +2375,8 @@ namespace GALTETIX
             if (!isInsideWorkingFolder(fileName))
                 throw new UnauthorizedAccessException(fileName);
 
-            FileInfo fff = new FileInfo(fileName);
-            System.IO.Directory.CreateDirectory(fff.Directory.ToString());
+            FileInfo fI = new FileInfo(fileName);
+            System.IO.Directory.CreateDirectory(fI.Directory.ToString());
             
                 using (FileStream fstream = new FileStream(fileName, FileMode.Create))
                 {
@@ -2546,9 +2514,8 @@ namespace GALTETIX
         {
 
             infoPanelsOn = !infoPanelsOn;
-            foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList)
+            foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
             {
-                GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
                 try
                 {
                     if (!displayInformation.isDisabled)
@@ -2729,7 +2696,7 @@ namespace GALTETIX
             button_quitDRADARIO.PerformClick();
         }
 
-        private void button1_Click(object sender, EventArgs e)
+        private void button_reinitialize_Click(object sender, EventArgs e)
         {
             init_AllDisplays();
         }
@@ -2972,9 +2939,8 @@ namespace GALTETIX
         {
             //Re-initialize everything
             theControlForm.init_AllDisplays();
-            foreach (GALTETIX.STRUCTS.DISPLAYINFO dradarioDisplayInfo in disps_displayInformationList)
+            foreach (GALTETIX.STRUCTS.DISPLAYINFO displayInformation in disps_displayInformationList)
             {
-                GALTETIX.STRUCTS.DISPLAYINFO displayInformation = dradarioDisplayInfo;
                 displayInformation.patternMode_update = PATTERNMODE.GENERATED;
                 displayInformation.patternStructure_update = new GALTETIX.STRUCTS.PATTERNSTRUCTURE_GENERATED("DETAILS");
 
@@ -3166,7 +3132,7 @@ namespace GALTETIX
                 {
                     if (dradarioDisplayInfo.patternStructure_current is GALTETIX.STRUCTS.PATTERNSTRUCTURE_BITMAP) 
                     {
-                        { ((GALTETIX.STRUCTS.PATTERNSTRUCTURE_BITMAP)(dradarioDisplayInfo.patternStructure_current)).tiled_Enabled = value; }
+                        ((GALTETIX.STRUCTS.PATTERNSTRUCTURE_BITMAP)dradarioDisplayInfo.patternStructure_current).tiled_Enabled = value;
                         dradarioDisplayInfo.displayForm.image_tile_enabled = value;
                     }
                 }
