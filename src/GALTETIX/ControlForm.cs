@@ -1289,8 +1289,8 @@ namespace GALTETIX
 
         ~ControlForm() 
         {
-            if (NVidiaHandle.p != null) NVidiaHandle.p.Close();
-            if (LCDCONTROL.p != null) LCDCONTROL.p.Close();
+            if (NVidiaHandle.pipeModeProcess != null) NVidiaHandle.pipeModeProcess.Close();
+            if (LCDCONTROL.LCDServerProcess != null) LCDCONTROL.LCDServerProcess.Close();
         }
 
         private void bw_DisplayForcePipe_DoWork(object sender, DoWorkEventArgs e)
@@ -2458,7 +2458,7 @@ namespace GALTETIX
         private void ControlForm_FormClosed(object sender, FormClosedEventArgs e) 
         {
 
-            if (NVidiaHandle.p != null) NVidiaHandle.p.Close();
+            if (NVidiaHandle.pipeModeProcess != null) NVidiaHandle.pipeModeProcess.Close();
             
             if (localGUI != null) localGUI.Close();
             Process.GetCurrentProcess().Kill();
@@ -2761,13 +2761,13 @@ namespace GALTETIX
         {
             try
             {
-                if (NVidiaHandle.p != null)
+                if (NVidiaHandle.pipeModeProcess != null)
                 {
-                    NVidiaHandle.p.Kill();
+                    NVidiaHandle.pipeModeProcess.Kill();
                 }
-                if (LCDCONTROL.p != null)
+                if (LCDCONTROL.LCDServerProcess != null)
                 {
-                    LCDCONTROL.p.Kill();
+                    LCDCONTROL.LCDServerProcess.Kill();
                 }
             }
             catch { };

@@ -25,7 +25,7 @@ namespace GALTETIX
         static bool LCDReady;
         static StreamWriter _processWriter;
 
-        public static Process p
+        public static Process LCDServerProcess
         {
             get
             {

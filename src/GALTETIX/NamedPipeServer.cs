@@ -30,7 +30,7 @@ namespace GALTETIX
         /// <summary>
         /// Null until the helper has connected.
         /// </summary>
-        public Client clientse;
+        public Client client;
 
         private readonly string pipeName;
         private readonly int mode;
@@ -66,7 +66,7 @@ namespace GALTETIX
             try
             {
                 pipe.WaitForConnection();
-                clientse = new Client { handle = pipe, stream = pipe };
+                client = new Client { handle = pipe, stream = pipe };
                 if (mode != 0) return;
 
                 StreamReader reader = new StreamReader(pipe, Encoding.ASCII);

@@ -18,7 +18,7 @@ namespace GALTETIX
 
         private static NamedPipeServer PServer_Read = null, PServer_Write = null;
 
-        public static Process p;
+        public static Process pipeModeProcess;
 
         public static bool pipesReady = false;
 
@@ -32,12 +32,12 @@ namespace GALTETIX
                 //Kill all other pipemodes
                 Process[] processes = Process.GetProcesses();
                 string name = "PipeMode";
-                foreach (Process processe in processes)
+                foreach (Process process in processes)
                 {
-                    if (processe.ProcessName.ToUpper() == name.ToUpper())
-                        processe.Kill();
-                    processe.Close();
-                    processe.Dispose();
+                    if (process.ProcessName.ToUpper() == name.ToUpper())
+                        process.Kill();
+                    process.Close();
+                    process.Dispose();
                 }
 
                 if (DEBUGMESSAGES)
@@ -51,8 +51,8 @@ namespace GALTETIX
                         PServer_Read.Dispose();
                         // Cleanup failures of the old servers are ignored so a half-closed pipe
                         // does not stop the restart.
-                        PServer_Read.clientse.handle.Dispose();
-                        PServer_Read.clientse.stream.Dispose();
+                        PServer_Read.client.handle.Dispose();
+                        PServer_Read.client.stream.Dispose();
                     }
                     catch
                     {
@@ -69,8 +69,8 @@ namespace GALTETIX
                     {
                         PServer_Write.StopServer();
                         PServer_Write.Dispose();
-                        PServer_Write.clientse.handle.Dispose();
-                        PServer_Write.clientse.stream.Dispose();
+                        PServer_Write.client.handle.Dispose();
+                        PServer_Write.client.stream.Dispose();
                     }
                     catch
                     {
@@ -84,17 +84,17 @@ namespace GALTETIX
                     MessageBox.Show("DEBUG MESSAGE Pipes are ready");
                 if (DEBUG_STARTPIPEMODEPROCESS)
                 {
-                    if (p != null)
+                    if (pipeModeProcess != null)
                     {
-                        p.Close();
-                        p.Dispose();
+                        pipeModeProcess.Close();
+                        pipeModeProcess.Dispose();
                     }
-                    p = new Process();
+                    pipeModeProcess = new Process();
                     // The relative path depends on the working directory containing _PROCS.
-                    p.StartInfo.FileName = "_PROCS\\PipeMode.exe";
-                    p.StartInfo.CreateNoWindow = true;
-                    p.StartInfo.UseShellExecute = false;
-                    p.Start();
+                    pipeModeProcess.StartInfo.FileName = "_PROCS\\PipeMode.exe";
+                    pipeModeProcess.StartInfo.CreateNoWindow = true;
+                    pipeModeProcess.StartInfo.UseShellExecute = false;
+                    pipeModeProcess.Start();
                 }
                 else
                 {
@@ -102,20 +102,19 @@ namespace GALTETIX
                     List<Process> ps = new List<Process>();
                     // In manual mode the process list is polled every 100 ms until a PipeMode
                     // process appears. Non-matching Process objects are disposed of each round.
-                    while (p == null)
+                    while (pipeModeProcess == null)
                     {
                         System.Threading.Thread.Sleep(100);
                         GC.Collect();
                         ps = Process.GetProcesses().ToList();
-                        string name1 = "PipeMode";
-                        foreach (Process processe in ps)
+                        foreach (Process process in ps)
                         {
-                            if (processe.ProcessName.ToUpper() == name1.ToUpper())
-                                p = processe;
+                            if (process.ProcessName.ToUpper() == name.ToUpper())
+                                pipeModeProcess = process;
                             else
                             {
-                                processe.Close();
-                                processe.Dispose();
+                                process.Close();
+                                process.Dispose();
                             }
                         }
                     }
@@ -128,7 +127,7 @@ namespace GALTETIX
                 // until SendMessage reports success. If the first message was "RDY", one more
                 // reply is awaited before the pipes count as ready.
                 awaitPipeMessage(out rec);
-                while (!(PServer_Write.SendMessage("SETUP RDF", PServer_Write.clientse))) ;
+                while (!(PServer_Write.SendMessage("SETUP RDF", PServer_Write.client))) ;
                 if (rec == "RDY")
                     awaitPipeMessage(out rec);
                 pipesReady = true;
@@ -184,7 +183,7 @@ namespace GALTETIX
                         // device path marker \\.\. The helper answers with a handle or with
                         // "ERROR". On "ERROR" the previous handle is kept.
                         pipeMessage = "NAME \\\\.\\" + dispInfo.wind_name.Substring(3);
-                        PServer_Write.SendMessage(pipeMessage, PServer_Write.clientse);
+                        PServer_Write.SendMessage(pipeMessage, PServer_Write.client);
                         awaitPipeMessage(out oPipeMessage);
                         if (oPipeMessage != "ERROR")
                         {
@@ -195,17 +194,16 @@ namespace GALTETIX
 
                 //Get handles
                 pipeMessage = "ENUM ATT";
-                PServer_Write.SendMessage(pipeMessage, PServer_Write.clientse);
+                PServer_Write.SendMessage(pipeMessage, PServer_Write.client);
                 awaitPipeMessage(out oPipeMessage);
                 int resultLength = 0;
                 // Only the first character of the reply is read as the count, so at most 9 entries
                 // are handled. For example, a reply of "12" is read as 1.
-                string l = oPipeMessage.Substring(0, 1);
-                resultLength = Convert.ToInt32(l);
+                resultLength = Convert.ToInt32(oPipeMessage.Substring(0, 1));
                 for (int i = 0; i < resultLength; i++)
                 {
                     pipeMessage = "NXT";
-                    PServer_Write.SendMessage(pipeMessage, PServer_Write.clientse);
+                    PServer_Write.SendMessage(pipeMessage, PServer_Write.client);
                     awaitPipeMessage(out oPipeMessage);
 
 
@@ -263,30 +261,28 @@ namespace GALTETIX
                 string pipeMessage;
                 string oPipeMessage;
                 pipeMessage = "ENUM_EDID ATT";
-                PServer_Write.SendMessage(pipeMessage, PServer_Write.clientse);
+                PServer_Write.SendMessage(pipeMessage, PServer_Write.client);
                 awaitPipeMessage(out oPipeMessage);
 
                 int resultLength = 0;
                 try
                 {
-                    string l = oPipeMessage.Substring(0, 1);
-                    resultLength = Convert.ToInt32(l);
+                    resultLength = Convert.ToInt32(oPipeMessage.Substring(0, 1));
                 }
                 catch (Exception e)
                 {
-                    string ll = "PIPERESULT: " + oPipeMessage + "\nSUB(0,1): " + oPipeMessage.Substring(0, 1);
-                    GALTETIX.DEBUG.ELog.SaveException(e, ll);
+                    GALTETIX.DEBUG.ELog.SaveException(e, "PIPERESULT: " + oPipeMessage + "\nSUB(0,1): " + oPipeMessage.Substring(0, 1));
                 }
                 for (int i = 0; i < resultLength; i++)
                 {
                     pipeMessage = "NXT";
-                    PServer_Write.SendMessage(pipeMessage, PServer_Write.clientse);
+                    PServer_Write.SendMessage(pipeMessage, PServer_Write.client);
                     awaitPipeMessage(out oPipeMessage);
 
                     // The first NXT returns the display summary line, which this quick list
                     // ignores. Each further NXT returns one EDID block until a reply other than
                     // "EDID" ends the list.
-                    PServer_Write.SendMessage("NXT", PServer_Write.clientse);
+                    PServer_Write.SendMessage("NXT", PServer_Write.client);
                     awaitPipeMessage(out oPipeMessage);
 
                     List<byte[]> edids = new List<byte[]>();
@@ -298,7 +294,7 @@ namespace GALTETIX
                         // before the next request.
                         edids.Add(msg_EDID.ToArray());
 
-                        PServer_Write.SendMessage("NXT", PServer_Write.clientse);
+                        PServer_Write.SendMessage("NXT", PServer_Write.client);
                         awaitPipeMessage(out oPipeMessage);
                     }
                     DISPLAYINFO dispInfo = new DISPLAYINFO();
@@ -382,7 +378,7 @@ namespace GALTETIX
                     if (dispInfo.nvid_attached)
                     {
                         pipeMessage = "NAME \\\\.\\" + dispInfo.wind_screenName.Substring(3);
-                        PServer_Write.SendMessage(pipeMessage, PServer_Write.clientse);
+                        PServer_Write.SendMessage(pipeMessage, PServer_Write.client);
                         awaitPipeMessage(out oPipeMessage);
                         if (oPipeMessage != "ERROR")
                         {
@@ -397,19 +393,18 @@ namespace GALTETIX
                 pipeMessage = "ENUM_EDID ATT";
                 if (DEBUGMESSAGES)
                     MessageBox.Show("Break Here? send message");
-                PServer_Write.SendMessage(pipeMessage, PServer_Write.clientse);
+                PServer_Write.SendMessage(pipeMessage, PServer_Write.client);
                 if (DEBUGMESSAGES)
                     MessageBox.Show("Break Here? await message");
                 awaitPipeMessage(out oPipeMessage);
                 int resultLength = 0;
-                string l = oPipeMessage.Substring(0, 1);
-                resultLength = Convert.ToInt32(l);
+                resultLength = Convert.ToInt32(oPipeMessage.Substring(0, 1));
                 for (int i = 0; i < resultLength; i++)
                 {
                     if (DEBUGMESSAGES)
                         MessageBox.Show("Break Here? send nxt");
                     pipeMessage = "NXT";
-                    PServer_Write.SendMessage(pipeMessage, PServer_Write.clientse);
+                    PServer_Write.SendMessage(pipeMessage, PServer_Write.client);
                     if (DEBUGMESSAGES)
                         MessageBox.Show("Break Here? await nxt");
                     awaitPipeMessage(out oPipeMessage);
@@ -433,7 +428,7 @@ namespace GALTETIX
                         MessageBox.Show(nvidHeader + nvidHandle + nvidMask + gpuHandle + name);
                     if (DEBUGMESSAGES)
                         MessageBox.Show("DEBUG MESSAGE got general nvidia info");
-                    PServer_Write.SendMessage("NXT", PServer_Write.clientse);
+                    PServer_Write.SendMessage("NXT", PServer_Write.client);
                     awaitPipeMessage(out oPipeMessage);
 
                     List<byte[]> edids = new List<byte[]>();
@@ -443,7 +438,7 @@ namespace GALTETIX
                             MessageBox.Show("DEBUG MESSAGE  edid length" + msg_EDID.Length);
                         edids.Add(msg_EDID.ToArray());
 
-                        PServer_Write.SendMessage("NXT", PServer_Write.clientse);
+                        PServer_Write.SendMessage("NXT", PServer_Write.client);
                         awaitPipeMessage(out oPipeMessage);
                     }
                     if (DEBUGMESSAGES)
@@ -622,10 +617,10 @@ namespace GALTETIX
                 if (dd.descriptorType == ElbeLix.VESA_FullEDID.DetailedDescriptor.DescriptorType.DETAILED_TIMING)
                 {
                     WindowsMode.DeviceMode reqRes = dmDefaults();
-                    reqRes.dmPelsWidth = (int)dd.hActive;
-                    reqRes.dmPelsHeight = (int)dd.vActive;
+                    reqRes.dmPelsWidth = dd.hActive;
+                    reqRes.dmPelsHeight = dd.vActive;
                     reqRes.dmDisplayFrequency = (int)dd.vFreq;
-                    reqRes.dmBitsPerPel = (int)32;
+                    reqRes.dmBitsPerPel = 32;
                     // DM_INTERLACED is set only for descriptors flagged interlaced. In that case
                     // the active line count is per field, so it is doubled to give the frame
                     // height. For example, 1920×540 interlaced is stored as 1920×1080.
@@ -652,7 +647,7 @@ namespace GALTETIX
                     reqRes.dmPelsWidth = ti[0];
                     reqRes.dmPelsHeight = ti[1];
                     reqRes.dmDisplayFrequency = ti[4];
-                    reqRes.dmBitsPerPel = (int)32;
+                    reqRes.dmBitsPerPel = 32;
                     reqRes.dmDisplayFlags = ti[5] != 0 ? WindowsMode.DM_INTERLACED : 0;
 
                     addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -675,10 +670,10 @@ namespace GALTETIX
                 if (dd.descriptorType == ElbeLix.VESA_FullEDID.DetailedDescriptor.DescriptorType.DETAILED_TIMING)
                 {
                     WindowsMode.DeviceMode reqRes = dmDefaults();
-                    reqRes.dmPelsWidth = (int)dd.hActive;
-                    reqRes.dmPelsHeight = (int)dd.vActive;
+                    reqRes.dmPelsWidth = dd.hActive;
+                    reqRes.dmPelsHeight = dd.vActive;
                     reqRes.dmDisplayFrequency = (int)dd.vFreq;
-                    reqRes.dmBitsPerPel = (int)32;
+                    reqRes.dmBitsPerPel = 32;
                     reqRes.dmDisplayFlags = dd.features.HasFlag(ElbeLix.VESA_FullEDID.DetailedDescriptor.Features.Interlaced) ? WindowsMode.DM_INTERLACED : 0;
                     if (reqRes.dmDisplayFlags != 0)
                         reqRes.dmPelsHeight = reqRes.dmPelsHeight * 2;
@@ -703,10 +698,10 @@ namespace GALTETIX
             foreach (ElbeLix.VESA_FullEDID.StandardTimingInfo v in theDevEDIDStandardTimings)
             {
                 WindowsMode.DeviceMode reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)v.hResolution;
-                reqRes.dmPelsHeight = (int)v._vRes;
-                reqRes.dmDisplayFrequency = (int)v.vFreq;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = v.hResolution;
+                reqRes.dmPelsHeight = v._vRes;
+                reqRes.dmDisplayFrequency = v.vFreq;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -726,10 +721,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._720x400_70))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)720;
-                reqRes.dmPelsHeight = (int)400;
-                reqRes.dmDisplayFrequency = (int)70;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 720;
+                reqRes.dmPelsHeight = 400;
+                reqRes.dmDisplayFrequency = 70;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -737,10 +732,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._720x400_88))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)720;
-                reqRes.dmPelsHeight = (int)400;
-                reqRes.dmDisplayFrequency = (int)88;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 720;
+                reqRes.dmPelsHeight = 400;
+                reqRes.dmDisplayFrequency = 88;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -749,10 +744,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._640x480_60))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)640;
-                reqRes.dmPelsHeight = (int)480;
-                reqRes.dmDisplayFrequency = (int)60;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 640;
+                reqRes.dmPelsHeight = 480;
+                reqRes.dmDisplayFrequency = 60;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -760,10 +755,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._640x480_67))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)640;
-                reqRes.dmPelsHeight = (int)480;
-                reqRes.dmDisplayFrequency = (int)67;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 640;
+                reqRes.dmPelsHeight = 480;
+                reqRes.dmDisplayFrequency = 67;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -771,10 +766,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._640x480_72))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)640;
-                reqRes.dmPelsHeight = (int)480;
-                reqRes.dmDisplayFrequency = (int)72;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 640;
+                reqRes.dmPelsHeight = 480;
+                reqRes.dmDisplayFrequency = 72;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -782,10 +777,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._640x480_75))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)640;
-                reqRes.dmPelsHeight = (int)480;
-                reqRes.dmDisplayFrequency = (int)75;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 640;
+                reqRes.dmPelsHeight = 480;
+                reqRes.dmDisplayFrequency = 75;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -793,10 +788,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._800x600_56))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)800;
-                reqRes.dmPelsHeight = (int)600;
-                reqRes.dmDisplayFrequency = (int)56;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 800;
+                reqRes.dmPelsHeight = 600;
+                reqRes.dmDisplayFrequency = 56;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -804,10 +799,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._800x600_60))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)800;
-                reqRes.dmPelsHeight = (int)600;
-                reqRes.dmDisplayFrequency = (int)60;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 800;
+                reqRes.dmPelsHeight = 600;
+                reqRes.dmDisplayFrequency = 60;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -815,10 +810,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._800x600_72))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)800;
-                reqRes.dmPelsHeight = (int)600;
-                reqRes.dmDisplayFrequency = (int)72;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 800;
+                reqRes.dmPelsHeight = 600;
+                reqRes.dmDisplayFrequency = 72;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -826,10 +821,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._800x600_75))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)800;
-                reqRes.dmPelsHeight = (int)600;
-                reqRes.dmDisplayFrequency = (int)75;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 800;
+                reqRes.dmPelsHeight = 600;
+                reqRes.dmDisplayFrequency = 75;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -837,10 +832,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._832x624_75))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)832;
-                reqRes.dmPelsHeight = (int)624;
-                reqRes.dmDisplayFrequency = (int)75;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 832;
+                reqRes.dmPelsHeight = 624;
+                reqRes.dmDisplayFrequency = 75;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -848,10 +843,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._1024x768i_87))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)1024;
-                reqRes.dmPelsHeight = (int)768;
-                reqRes.dmDisplayFrequency = (int)87;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 1024;
+                reqRes.dmPelsHeight = 768;
+                reqRes.dmDisplayFrequency = 87;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = WindowsMode.DM_INTERLACED;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -859,10 +854,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._1024x768_60))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)1024;
-                reqRes.dmPelsHeight = (int)768;
-                reqRes.dmDisplayFrequency = (int)60;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 1024;
+                reqRes.dmPelsHeight = 768;
+                reqRes.dmDisplayFrequency = 60;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -870,10 +865,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._1024x768_72))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)1024;
-                reqRes.dmPelsHeight = (int)768;
-                reqRes.dmDisplayFrequency = (int)72;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 1024;
+                reqRes.dmPelsHeight = 768;
+                reqRes.dmDisplayFrequency = 72;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -881,10 +876,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._1024x768_75))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)1024;
-                reqRes.dmPelsHeight = (int)768;
-                reqRes.dmDisplayFrequency = (int)75;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 1024;
+                reqRes.dmPelsHeight = 768;
+                reqRes.dmDisplayFrequency = 75;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -892,10 +887,10 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._1280_1024_75))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)1280;
-                reqRes.dmPelsHeight = (int)1024;
-                reqRes.dmDisplayFrequency = (int)75;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 1280;
+                reqRes.dmPelsHeight = 1024;
+                reqRes.dmDisplayFrequency = 75;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
@@ -903,31 +898,31 @@ namespace GALTETIX
             if (theDevEDIDEstablishedTimings.HasFlag(ElbeLix.VESA_FullEDID.EstablishedTimings._1152x870_75))
             {
                 reqRes = dmDefaults();
-                reqRes.dmPelsWidth = (int)1152;
-                reqRes.dmPelsHeight = (int)870;
-                reqRes.dmDisplayFrequency = (int)75;
-                reqRes.dmBitsPerPel = (int)32;
+                reqRes.dmPelsWidth = 1152;
+                reqRes.dmPelsHeight = 870;
+                reqRes.dmDisplayFrequency = 75;
+                reqRes.dmBitsPerPel = 32;
                 reqRes.dmDisplayFlags = 0;
 
                 addEnumeratedTimingIfNew(enumeratedTimings, reqRes);
             }
         }
         /// <summary>
-        /// canAdd is true when an identical entry already exists, comparing width, height,
+        /// alreadyListed is true when an identical entry already exists, comparing width, height,
         /// frequency, bpp and flags. The mode is appended only when it is false, so the list keeps
         /// first-seen order without duplicates.
         /// </summary>
         private static void addEnumeratedTimingIfNew(List<WindowsMode.DeviceMode> enumeratedTimings, WindowsMode.DeviceMode dm)
         {
-            bool canAdd = false;
+            bool alreadyListed = false;
             foreach (WindowsMode.DeviceMode d in enumeratedTimings)
                 if (dm.dmPelsWidth == d.dmPelsWidth)
                     if (dm.dmPelsHeight == d.dmPelsHeight)
                         if (dm.dmDisplayFrequency == d.dmDisplayFrequency)
                             if (dm.dmBitsPerPel == d.dmBitsPerPel)
                                 if (dm.dmDisplayFlags == d.dmDisplayFlags)
-                                    canAdd = true;
-            if (!canAdd)
+                                    alreadyListed = true;
+            if (!alreadyListed)
                 enumeratedTimings.Add(dm);
         }
 
@@ -1081,7 +1076,7 @@ namespace GALTETIX
             pipeMessage += ControlForm.disps_displayInformationList[nDispMapped].nvid_displayMask + " ";
             pipeMessage += message;
 
-            PServer_Write.SendMessage(pipeMessage, PServer_Write.clientse);
+            PServer_Write.SendMessage(pipeMessage, PServer_Write.client);
             string answer;
             awaitPipeMessage(out answer);
             // Any reply other than "ACK" is treated as the error text and shown through
@@ -1117,7 +1112,7 @@ namespace GALTETIX
             pipeMessage += ControlForm.disps_displayInformationList[nDispMapped].nvid_gpuHandle + " ";
             pipeMessage += ControlForm.disps_displayInformationList[nDispMapped].nvid_displayMask + " ";
 
-            PServer_Write.SendMessage(pipeMessage, PServer_Write.clientse);
+            PServer_Write.SendMessage(pipeMessage, PServer_Write.client);
             string oPipeMessage = "";
             awaitPipeMessage(out oPipeMessage);
             if (oPipeMessage == "NV_TIMING")
@@ -1128,7 +1123,6 @@ namespace GALTETIX
                 // 28, so interlaced takes 4 bytes. The buffer must hold at least 32 bytes or
                 // ToInt32 throws.
                 byte[] byteArray = msg_NV_TIMING;
-                int n = 0;
                 int start = 0;
                 DISPLAYINFO._NV_TIMING NV_TIMING = new DISPLAYINFO._NV_TIMING();
                 NV_TIMING.HVisible = BitConverter.ToInt16(byteArray, start++);//hVisible;
@@ -1193,7 +1187,7 @@ namespace GALTETIX
             pipeMessage += ControlForm.disps_displayInformationList[nDispMapped].nvid_displayMask + " ";
             pipeMessage += message;
 
-            PServer_Write.SendMessage(pipeMessage, PServer_Write.clientse);
+            PServer_Write.SendMessage(pipeMessage, PServer_Write.client);
             string answer;
             awaitPipeMessage(out answer);
             if (answer != "ACK")
@@ -1217,22 +1211,22 @@ namespace GALTETIX
 
         /// <summary>
         /// Blocks until one of the parseDisplayForceMessage overloads clears
-        /// displayForcePipe_noMessage, polling every 100 ms. The countdown only runs while p is
-        /// set, so with p null it keeps waiting without limit. Once p exists, the limit is
-        /// MAX_AWAIT_ATTEMPTS polls, roughly 1000 × 100 ms, about 100 s.
+        /// displayForcePipe_noMessage, polling every 100 ms. The countdown only runs while
+        /// pipeModeProcess is set, so with it null it keeps waiting without limit. Once it exists,
+        /// the limit is MAX_AWAIT_ATTEMPTS polls, roughly 1000 × 100 ms, about 100 s.
         /// </summary>
         private static void awaitPipeMessage(out string rec)
         {
             int wait_count = MAX_AWAIT_ATTEMPTS;
             while (displayForcePipe_noMessage)
             {
-                if (p == null){}
+                if (pipeModeProcess == null){}
                 else
                 {
                     // If the helper exits or the wait runs out, the whole pipe setup is rebuilt.
                     // Then "RE-INIT-COMPLETE" is thrown, and callers compare the exception message
                     // against that text to tell a restart from other errors.
-                    if (p.HasExited || (wait_count) < 0)
+                    if (pipeModeProcess.HasExited || (wait_count) < 0)
                     {
                         System.Threading.Thread.Sleep(500);
                         initialize();
@@ -1274,17 +1268,10 @@ namespace GALTETIX
         public static void parseDisplayForceMessage(byte[] msg)
         {
             displayForcePipe_message = "EDID";
-            List<byte> b = new List<byte>();
+            List<byte> decoded = new List<byte>();
             for (int i = 0; i < msg.Length; i += 2)
-            {
-                byte b1 = msg[i];
-                byte b2 = msg[i + 1];
-                byte b3 = getHex(b1);
-                byte b4 = getHex(b2);
-                byte b5 = (byte)((b3 << 4) + b4);
-                b.Add(b5);
-            }
-            msg_EDID = b.ToArray();
+                decoded.Add((byte)((getHex(msg[i]) << 4) + getHex(msg[i + 1])));
+            msg_EDID = decoded.ToArray();
             displayForcePipe_noMessage = false;
         }
         public static byte[] msg_NV_TIMING = new byte[1];
@@ -1295,17 +1282,10 @@ namespace GALTETIX
         public static void parseDisplayForceMessage_NV_TIMING(byte[] msg)
         {
             displayForcePipe_message = "NV_TIMING";
-            List<byte> b = new List<byte>();
+            List<byte> decoded = new List<byte>();
             for (int i = 0; i < msg.Length; i += 2)
-            {
-                byte b1 = msg[i];
-                byte b2 = msg[i + 1];
-                byte b3 = getHex(b1);
-                byte b4 = getHex(b2);
-                byte b5 = (byte)((b3 << 4) + b4);
-                b.Add(b5);
-            }
-            msg_NV_TIMING = b.ToArray();
+                decoded.Add((byte)((getHex(msg[i]) << 4) + getHex(msg[i + 1])));
+            msg_NV_TIMING = decoded.ToArray();
             displayForcePipe_noMessage = false;
         }
 
@@ -1313,27 +1293,27 @@ namespace GALTETIX
         /// Converts one uppercase hex digit character to its value. Any other character, including
         /// lowercase 'a'–'f', yields 0.
         /// </summary>
-        private static byte getHex(byte b1)
+        private static byte getHex(byte hexDigit)
         {
             byte result = 0;
-            switch ((char)b1)
+            switch ((char)hexDigit)
             {
-                case '0': result = (byte)0; break;
-                case '1': result = (byte)1; break;
-                case '2': result = (byte)2; break;
-                case '3': result = (byte)3; break;
-                case '4': result = (byte)4; break;
-                case '5': result = (byte)5; break;
-                case '6': result = (byte)6; break;
-                case '7': result = (byte)7; break;
-                case '8': result = (byte)8; break;
-                case '9': result = (byte)9; break;
-                case 'A': result = (byte)10; break;
-                case 'B': result = (byte)11; break;
-                case 'C': result = (byte)12; break;
-                case 'D': result = (byte)13; break;
-                case 'E': result = (byte)14; break;
-                case 'F': result = (byte)15; break;
+                case '0': result = 0; break;
+                case '1': result = 1; break;
+                case '2': result = 2; break;
+                case '3': result = 3; break;
+                case '4': result = 4; break;
+                case '5': result = 5; break;
+                case '6': result = 6; break;
+                case '7': result = 7; break;
+                case '8': result = 8; break;
+                case '9': result = 9; break;
+                case 'A': result = 10; break;
+                case 'B': result = 11; break;
+                case 'C': result = 12; break;
+                case 'D': result = 13; break;
+                case 'E': result = 14; break;
+                case 'F': result = 15; break;
             }
             return result;
         }
