@@ -22,7 +22,7 @@ namespace GALTETIX
         private System.Windows.Forms.Screen theScreen;
         private STRUCTS.DISPLAYINFO theDisplayInfo;
         public float refreshRate;
-        private Image im;
+        private Image generatedImage;
         private reShowMode rm;
         private DirectoryInfo sequenceDirectory;
         private ForceSelfTiming forceSelfTiming;
@@ -226,7 +226,7 @@ namespace GALTETIX
             {
                 // Disposes the previous generated bitmap so that switching from generated to file
                 // mode does not keep the full-screen bitmap alive.
-                if (this.im != null) this.im.Dispose();
+                if (this.generatedImage != null) this.generatedImage.Dispose();
                 this.pb_image.ClientSize = this.Size;
                 this.pb_image.Size = this.Size;
                 if (this.pb_image.BackgroundImage != null) this.pb_image.BackgroundImage.Dispose();
@@ -367,8 +367,8 @@ namespace GALTETIX
                 // The interval is whole milliseconds per frame: at the default 4 frames per second
                 // it is 1000 / 4 = 250 ms. A framesPerSecond below 1 truncates to 0 and this
                 // division throws.
-                int initInterval = (1000) / ((int)this.framesPerSecond); 
-                timer_sequenceTimer.Interval = (int)initInterval;
+                int initInterval = 1000 / (int)this.framesPerSecond;
+                timer_sequenceTimer.Interval = initInterval;
                 timer_sequenceTimer.Enabled = true;
                 timer_sequenceTimer.Start();
             }
@@ -505,13 +505,13 @@ namespace GALTETIX
             String oldFilename = this.resourceFile;
             DirectoryInfo di = new DirectoryInfo(@"BITMAPS\");
             List<FileInfo> fs = di.GetFiles().ToList();
-            foreach (FileInfo tfi in fs)
+            foreach (FileInfo file in fs)
             {
                 // Windows may write a thumbnail cache file into image folders; it is skipped so it
                 // is never shown as a pattern.
-                if (tfi.Name.ToUpper() == "THUMBS.DB")
+                if (file.Name.ToUpper() == "THUMBS.DB")
                 {
-                    fs.Remove(tfi);
+                    fs.Remove(file);
                     break;
                 }
             }
@@ -571,19 +571,19 @@ namespace GALTETIX
             // Drops thumbnail images stored next to the videos, so only the playable files are
             // stepped through.
             fs.RemoveAll(frm_displayImage.isVideoThumbnail());
-            foreach (FileInfo tfi in fs)
+            foreach (FileInfo file in fs)
             {
-                if (tfi.Name.ToUpper() == "THUMBS.DB")
+                if (file.Name.ToUpper() == "THUMBS.DB")
                 {
-                    fs.Remove(tfi);
+                    fs.Remove(file);
                     break;
                 }
             }
-            foreach (FileInfo tfi in fs)
+            foreach (FileInfo file in fs)
             {
-                if (tfi.Name.ToUpper() == "_")
+                if (file.Name.ToUpper() == "_")
                 {
-                    fs.Remove(tfi);
+                    fs.Remove(file);
                     break;
                 }
             }
@@ -655,22 +655,20 @@ namespace GALTETIX
         {
             try
             {
-                string str5 = theForm.resourceFile;
                 // Keeps only the file name without folder and extension, so "GENERATED\DETAILS"
                 // and "GENERATED\DETAILS.bmp" both resolve to "DETAILS". The name must match a
                 // case label exactly, including case.
-                var str4 = str5.Split('\\').Last();
-                var str = str4.Split('.').First();
+                string patternName = theForm.resourceFile.Split('\\').Last().Split('.').First();
                 // Safe mode replaces whatever pattern is selected, so the fallback screen draws
                 // even if resourceFile is unusable.
-                if (safeMode) str = "SAFEMODE";
+                if (safeMode) patternName = "SAFEMODE";
                 // Keeps the generated-mode index in step with the pattern just drawn, so the next
                 // step moves from it. A name with no matching enum value leaves the index
                 // unchanged.
-                this.setCurrentGenMode(str);
+                this.setCurrentGenMode(patternName);
                 System.Drawing.Graphics g = this.resetImageGraphics(theForm);
 
-                switch (str)
+                switch (patternName)
                 {
                     case "SAFEMODE":
                         GENERATED.drawSafeMode(g, tooSmall);
@@ -775,8 +773,8 @@ namespace GALTETIX
             // Allocates a bitmap the size of the whole form on each draw; at 3840x2160 with the
             // default 32 bpp format that is about 33 MB, which is why callers run GC.Collect
             // before redrawing.
-            theForm.im = new System.Drawing.Bitmap(theForm.Width, theForm.Height);
-            System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(im);
+            theForm.generatedImage = new System.Drawing.Bitmap(theForm.Width, theForm.Height);
+            System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(generatedImage);
             return gr;
 
         }
@@ -786,8 +784,8 @@ namespace GALTETIX
             if (theForm.pb_image.Image != null) theForm.pb_image.Image.Dispose();
             // The same bitmap is set as both Image and BackgroundImage, so the disposals above and
             // in setImage can free one bitmap twice through two references.
-            theForm.pb_image.Image = theForm.im;
-            theForm.pb_image.BackgroundImage = theForm.im; 
+            theForm.pb_image.Image = theForm.generatedImage;
+            theForm.pb_image.BackgroundImage = theForm.generatedImage; 
             theForm.pb_image.Show();
         }
 
