@@ -91,7 +91,7 @@ namespace GALTETIX_GUI._FORMS
       this.comboBox_ResolutionMode.Name = "comboBox_ResolutionMode";
       this.comboBox_ResolutionMode.Size = new System.Drawing.Size(218, 21);
       this.comboBox_ResolutionMode.TabIndex = 10;
-      this.comboBox_ResolutionMode.SelectedIndexChanged += new System.EventHandler(this.comboBox1_SelectedIndexChanged);
+      this.comboBox_ResolutionMode.SelectedIndexChanged += new System.EventHandler(this.comboBox_ResolutionMode_SelectedIndexChanged);
       // 
       // label1
       // 

@@ -112,8 +112,8 @@ namespace GALTETIX_GUI._FORMS
     private void _ManageComboBoxContents(int bpp)
     {
       // Syncs the mode combo with the stored forceMode. Changing the index raises
-      // comboBox1_SelectedIndexChanged, which re-enables the radio buttons of the depths that
-      // have modes, or disables them all.
+      // comboBox_ResolutionMode_SelectedIndexChanged, which re-enables the radio buttons of the
+      // depths that have modes, or disables them all.
       if (_TheDisplayInfo.forceMode == GALTETIX.ENUMS.FORCEMODES.FORCEMODE.EDID)
         comboBox_ResolutionMode.SelectedIndex = 0;
       else
@@ -187,30 +187,27 @@ namespace GALTETIX_GUI._FORMS
         case 32:
           foreach (frm_VPGGUI.SupportedTiming st in _TheDisplayInfo.supported_32)            
           {
-            frm_VPGGUI.SupportedTiming compST = (frm_VPGGUI.SupportedTiming)st;
-            if (compST.ToString() == timing)
+            if (st.ToString() == timing)
             {
-              _TheDisplayInfo.currentSupportedTiming = compST;
+              _TheDisplayInfo.currentSupportedTiming = st;
             }
           }
           break;
         case 16:
           foreach (frm_VPGGUI.SupportedTiming st in _TheDisplayInfo.supported_16)
           {
-            frm_VPGGUI.SupportedTiming compST = (frm_VPGGUI.SupportedTiming)st;
-            if (compST.ToString() == timing)
+            if (st.ToString() == timing)
             {
-              _TheDisplayInfo.currentSupportedTiming = compST;
+              _TheDisplayInfo.currentSupportedTiming = st;
             }
           }
           break;
         case 8:
           foreach (frm_VPGGUI.SupportedTiming st in _TheDisplayInfo.supported_8)
           {
-            frm_VPGGUI.SupportedTiming compST = (frm_VPGGUI.SupportedTiming)st;
-            if (compST.ToString() == timing)
+            if (st.ToString() == timing)
             {
-              _TheDisplayInfo.currentSupportedTiming = compST;
+              _TheDisplayInfo.currentSupportedTiming = st;
             }
           }
           break;
@@ -221,7 +218,7 @@ namespace GALTETIX_GUI._FORMS
     /// Index 0 is "EDID" and index 1 is "Define". The index order here must match the Items order
     /// in the designer.
     /// </summary>
-    private void comboBox1_SelectedIndexChanged(object sender, EventArgs e)
+    private void comboBox_ResolutionMode_SelectedIndexChanged(object sender, EventArgs e)
     {
       if (comboBox_ResolutionMode.SelectedIndex == 0)
       {
