@@ -125,15 +125,12 @@ namespace GALTETIX
                 try
                 {
                     List<MenuDetail> temp = new List<MenuDetail>();
-                    MenuDetail detail;
-                    foreach (MenuDetail _detail in Details)
+                    foreach (MenuDetail detail in Details)
                     {
-                        detail = _detail;
                         if (detail.title == name) temp.Add(detail);
                     }
-                    foreach (MenuDetail _detail in temp)
+                    foreach (MenuDetail detail in temp)
                     {
-                        detail = _detail;
                         Details.Remove(detail);
                     }
                 }
@@ -492,7 +489,6 @@ namespace GALTETIX
                 // Exceptions are logged and swallowed here, so the release below is reached. A
                 // Mutex must be released on the thread that took it.
                 ELog.SaveException(e, "Error updating displays.");
-                String err = e.Message;
             }
             updateMutex.ReleaseMutex();
         }
@@ -713,15 +709,12 @@ namespace GALTETIX
             try
             {
                 List<MenuCategory> temp = new List<MenuCategory>();
-                MenuCategory cat;
-                foreach (MenuCategory _cat in _Categories)
+                foreach (MenuCategory cat in _Categories)
                 {
-                    cat = _cat;
                     if (cat.title == name) temp.Add(cat);
                 }
-                foreach (MenuCategory _cat in temp)
+                foreach (MenuCategory cat in temp)
                 {
-                    cat = _cat;
                     _Categories.Remove(cat);
                 }
             }
@@ -1100,7 +1093,6 @@ namespace GALTETIX
 
         internal void LowerRightKeyRelease()
         {
-            int version = 0;
             buttonHoldTimer_2200.AutoReset = false;
             buttonHoldTimer_2200.Interval = 5000;
             // The timer is stopped before the flag is read, so it cannot fire after the release

@@ -266,13 +266,13 @@ namespace GALTETIX
             /// Returns true when any of the five text fields differs; index is ignored, so the same
             /// mode seen at two positions counts as a duplicate.
             /// </summary>
-            internal bool uniqueTo(DeviceModeStrings uds)
+            internal bool uniqueTo(DeviceModeStrings other)
             {
-                return !(this.deviceName == uds.deviceName
-                        && this.bitsPerPixel == uds.bitsPerPixel
-                        && this.width == uds.width
-                        && this.height == uds.height
-                        && this.frequency == uds.frequency);
+                return !(this.deviceName == other.deviceName
+                        && this.bitsPerPixel == other.bitsPerPixel
+                        && this.width == other.width
+                        && this.height == other.height
+                        && this.frequency == other.frequency);
             }
         }
 
@@ -504,7 +504,7 @@ namespace GALTETIX
             // Only this flag bit is passed to ChangeDisplaySettingsEx; the set-primary flag (0x10)
             // is not, so forcing a mode leaves the primary display as it is.
             uint setBits = 
-                (uint)0x20000000;
+                0x20000000;
 
             // A 59 Hz mode is requested as 60 Hz; no other frequency is altered.
             if (newRes.dmDisplayFrequency == 59) newRes.dmDisplayFrequency = 60;
@@ -512,8 +512,7 @@ namespace GALTETIX
             // The first three characters of windowsName are dropped and "\\.\" is put in front.
             // The result goes to Windows as the device name, and the call's result code is
             // returned unchecked.
-            DISP_CHANGE regChange = ChangeDisplaySettingsEx("\\\\.\\" + windowsName.Substring(3), ref newRes, IntPtr.Zero, setBits, IntPtr.Zero);
-            return regChange;
+            return ChangeDisplaySettingsEx("\\\\.\\" + windowsName.Substring(3), ref newRes, IntPtr.Zero, setBits, IntPtr.Zero);
         }
 
         internal static bool determineIfNvidiaConnected()

@@ -159,30 +159,30 @@ namespace GALTETIX.DEBUG
       }
     }
     /// <summary>
-    /// _1 counts bytes for a double space after every 4th, _2 for a line break and "$offset - "
-    /// prefix every 8th, and _3 numbers the blocks. Both counters reset for each block. Example:
-    /// byte 9 starts the line "$08 - ".
+    /// groupCount counts bytes for a double space after every 4th, lineCount for a line break and
+    /// "$offset - " prefix every 8th, and blockNumber numbers the blocks. Both counters reset for
+    /// each block. Example: byte 9 starts the line "$08 - ".
     /// </summary>
     private void ParseECD() {
       StringBuilder _sb = new StringBuilder();
-      int _1 = 1; int _2 = 1; int _3 = 0;
+      int groupCount = 1; int lineCount = 1; int blockNumber = 0;
       _sb.Append(";Created with the Meltenex DRADARIO-2100 to work as a Unigraf ECD file\n;" + this.DispName + "\n");
       foreach (byte[] b in this.EDID) 
       {
-        _sb.Append(";Block #" + _3 + ":\n");
+        _sb.Append(";Block #" + blockNumber + ":\n");
         foreach (byte by in b) 
         {
-          if (_2 % 8 == 1) 
+          if (lineCount % 8 == 1) 
           {
-            _sb.Append("$" + (_2-1).ToString("X2") + " - ");
+            _sb.Append("$" + (lineCount-1).ToString("X2") + " - ");
           }
-          _sb.Append(by.ToString("X2") + (_1 % 4 == 0 ? "  " : " ") + (_2 % 8 == 0 ? "\n" : ""));
-          _1++;
-          _2++;
+          _sb.Append(by.ToString("X2") + (groupCount % 4 == 0 ? "  " : " ") + (lineCount % 8 == 0 ? "\n" : ""));
+          groupCount++;
+          lineCount++;
         }
-        _3++;
-        _1 = 1;
-        _2 = 1;
+        blockNumber++;
+        groupCount = 1;
+        lineCount = 1;
       }
       _sb.Append(";End of file\n");
       this.ECD = _sb.ToString();
@@ -193,18 +193,18 @@ namespace GALTETIX.DEBUG
     /// </summary>
     private void ParseTXT() {
       StringBuilder _sb = new StringBuilder();
-      int _1 = 1; int _2 = 1; int _3 = 0;
+      int groupCount = 1; int lineCount = 1; int blockNumber = 0;
       _sb.Append(DispName + "\n\nEDID INFORMATION:");
       foreach (byte[] b in this.EDID) {
-        _sb.Append("\nBlock " + _3 + ":\n");
+        _sb.Append("\nBlock " + blockNumber + ":\n");
         foreach (byte by in b) {
-          _sb.Append(by.ToString() + (_1 % 4 == 0 ? "\t\t" : "\t") + (_2 % 8 == 0 ? "\n" : ""));
-          _1++;
-          _2++;
+          _sb.Append(by.ToString() + (groupCount % 4 == 0 ? "\t\t" : "\t") + (lineCount % 8 == 0 ? "\n" : ""));
+          groupCount++;
+          lineCount++;
         }
-        _3++;
-        _1 = 1;
-        _2 = 1;
+        blockNumber++;
+        groupCount = 1;
+        lineCount = 1;
       }
       _sb.Append("END EDID INFORMATION\n");
       this.TXT = _sb.ToString();

@@ -432,9 +432,8 @@ namespace GALTETIX.STRUCTS
                                     }
 
 
-                                    foreach (RealScreen.DisplayEnumeration iter in RealScreen.AllScreens)
+                                    foreach (RealScreen.DisplayEnumeration win in RealScreen.AllScreens)
                                     {
-                                        RealScreen.DisplayEnumeration win = iter;
                                         // The two names are trimmed by different lengths before
                                         // comparing: four characters from the enumerated name and
                                         // three from wind_screenName. Change either offset only
@@ -475,9 +474,8 @@ namespace GALTETIX.STRUCTS
                                 // Refreshes the stored NV timing after a successful force and
                                 // before the size check.
                                 NVidiaHandle.enum_NV_TIMING(listIndex.ToString());
-                                foreach (RealScreen.DisplayEnumeration iter in RealScreen.AllScreens)
+                                foreach (RealScreen.DisplayEnumeration win in RealScreen.AllScreens)
                                 {
-                                    RealScreen.DisplayEnumeration win = iter;
                                     if (win.DeviceName.Substring(4) == wind_screenName.Substring(3)) // trim off preceding "\\.\"
                                     {
                                         if (win.ScreenWidth == forceStructure_current.HRES.ToString())
@@ -496,9 +494,8 @@ namespace GALTETIX.STRUCTS
                             {
                                 // Even when the driver call fails, a screen already at the
                                 // requested size counts as success.
-                                foreach (RealScreen.DisplayEnumeration iter in RealScreen.AllScreens)
+                                foreach (RealScreen.DisplayEnumeration win in RealScreen.AllScreens)
                                 {
-                                    RealScreen.DisplayEnumeration win = iter;
                                     if (win.DeviceName.Substring(4) == wind_screenName.Substring(3)) // trim off preceding "\\.\"
                                     {
                                         if (win.ScreenWidth == forceStructure_current.HRES.ToString())
@@ -526,12 +523,12 @@ namespace GALTETIX.STRUCTS
         /// </summary>
         private static Boolean withinOneHz(FORCESTRUCTURE_WINDOWS theStruct, WindowsMode.DeviceMode dm)
         {
-            double one = (dm.dmDisplayFrequency);
-            double two = (theStruct.REFR);
+            double modeRate = dm.dmDisplayFrequency;
+            double requestedRate = theStruct.REFR;
 
-            if (one >= two - 1 && one <= two + 1)
+            if (modeRate >= requestedRate - 1 && modeRate <= requestedRate + 1)
                 return true;
-            else if (two >= one - 1 && two <= one + 1)
+            else if (requestedRate >= modeRate - 1 && requestedRate <= modeRate + 1)
                 return true;
             else
                 return false;
@@ -694,7 +691,7 @@ namespace GALTETIX.STRUCTS
         /// </summary>
         private void setTheStructure_Nvidia()
         {
-            Boolean tempBool = supportedTImings_isCEATiming[currentEDIDTimingIndex];
+            Boolean isCEATiming = supportedTImings_isCEATiming[currentEDIDTimingIndex];
 
             forceStructure_current = new FORCESTRUCTURE_NVIDIA(
                     supportedTimings[currentEDIDTimingIndex].dmPelsWidth.ToString(),
@@ -702,7 +699,7 @@ namespace GALTETIX.STRUCTS
                     supportedTimings[currentEDIDTimingIndex].dmDisplayFrequency.ToString(),
                     supportedTimings[currentEDIDTimingIndex].dmBitsPerPel.ToString(),
                     supportedTimings[currentEDIDTimingIndex].dmDisplayFlags == 0 ? "PROGRESSIVE" : "INTERLACED",
-                    (tempBool ? FORCESTRUCTURE_NVIDIA.TimingCalculationMethods.EIA861x : FORCESTRUCTURE_NVIDIA.TimingCalculationMethods.CVT).ToString()
+                    (isCEATiming ? FORCESTRUCTURE_NVIDIA.TimingCalculationMethods.EIA861x : FORCESTRUCTURE_NVIDIA.TimingCalculationMethods.CVT).ToString()
                     );
 
             if (DEBUG_CEA_ONLY)
@@ -844,7 +841,7 @@ namespace GALTETIX.STRUCTS
 
                 patternStructure_current = new PATTERNSTRUCTURE_VIDEO(displayForm.resourceFile);
                 patternStructure_update = patternStructure_current;
-                return true; ;
+                return true;
             }
             else return false;
         }
@@ -874,7 +871,7 @@ namespace GALTETIX.STRUCTS
 
                 patternStructure_current = new PATTERNSTRUCTURE_VIDEO(displayForm.resourceFile);
                 patternStructure_update = patternStructure_current;
-                return true; ;
+                return true;
             }
             else return false;
         }

@@ -171,65 +171,65 @@ namespace GALTETIX.STRUCTS
         /// </summary>
         public void AddCustomTimingDetails(List<string> parameters)
         {
-            string s = parameters[0];
+            string hvisible = parameters[0];
             // Remove drops the first equal string, which is index 0 here, so the list shrinks by
             // one each step and callers see it consumed.
-            parameters.Remove(s);
-            _hvisible = Convert.ToInt32(s);
+            parameters.Remove(hvisible);
+            _hvisible = Convert.ToInt32(hvisible);
 
-            string s2 = parameters[0];
-            parameters.Remove(s2);
-            _hborder = Convert.ToInt32(s2);
+            string hborder = parameters[0];
+            parameters.Remove(hborder);
+            _hborder = Convert.ToInt32(hborder);
 
-            string s3 = parameters[0];
-            parameters.Remove(s3);
-            _hfrontporch = Convert.ToInt32(s3);
+            string hfrontporch = parameters[0];
+            parameters.Remove(hfrontporch);
+            _hfrontporch = Convert.ToInt32(hfrontporch);
 
-            string s4 = parameters[0];
-            parameters.Remove(s4);
-            _hsyncwidth = Convert.ToInt32(s4);
+            string hsyncwidth = parameters[0];
+            parameters.Remove(hsyncwidth);
+            _hsyncwidth = Convert.ToInt32(hsyncwidth);
 
-            string s5 = parameters[0];
-            parameters.Remove(s5);
-            _htotal = Convert.ToInt32(s5);
+            string htotal = parameters[0];
+            parameters.Remove(htotal);
+            _htotal = Convert.ToInt32(htotal);
 
-            string s6 = parameters[0];
-            parameters.Remove(s6);
+            string hsyncpolarity = parameters[0];
+            parameters.Remove(hsyncpolarity);
             // Polarity accepts a name or a number; a number outside the enum still parses.
-            _hsyncpolarity = (POLARITY)Enum.Parse(typeof(POLARITY), s6);
+            _hsyncpolarity = (POLARITY)Enum.Parse(typeof(POLARITY), hsyncpolarity);
 
-            string s7 = parameters[0];
-            parameters.Remove(s7);
-            _vvisible = Convert.ToInt32(s7);
+            string vvisible = parameters[0];
+            parameters.Remove(vvisible);
+            _vvisible = Convert.ToInt32(vvisible);
 
-            string s8 = parameters[0];
-            parameters.Remove(s8);
-            _vborder = Convert.ToInt32(s8);
+            string vborder = parameters[0];
+            parameters.Remove(vborder);
+            _vborder = Convert.ToInt32(vborder);
 
-            string s9 = parameters[0];
-            parameters.Remove(s9);
-            _vfrontporch = Convert.ToInt32(s9);
+            string vfrontporch = parameters[0];
+            parameters.Remove(vfrontporch);
+            _vfrontporch = Convert.ToInt32(vfrontporch);
 
-            string s10 = parameters[0];
-            parameters.Remove(s10);
-            _vsyncwidth = Convert.ToInt32(s10);
+            string vsyncwidth = parameters[0];
+            parameters.Remove(vsyncwidth);
+            _vsyncwidth = Convert.ToInt32(vsyncwidth);
 
-            string s11 = parameters[0];
-            parameters.Remove(s11);
-            _vtotal = Convert.ToInt32(s11);
+            string vtotal = parameters[0];
+            parameters.Remove(vtotal);
+            _vtotal = Convert.ToInt32(vtotal);
 
-            string s12 = parameters[0];
-            parameters.Remove(s12);
-            _vsyncpolarity = (POLARITY)Enum.Parse(typeof(POLARITY), s12);
+            string vsyncpolarity = parameters[0];
+            parameters.Remove(vsyncpolarity);
+            _vsyncpolarity = (POLARITY)Enum.Parse(typeof(POLARITY), vsyncpolarity);
 
-            string s13 = parameters[0];
-            parameters.Remove(s13);
+            string pixelClock = parameters[0];
+            parameters.Remove(pixelClock);
             // Pixel clock is stored scaled by 100 and truncated, e.g. "148.5" becomes 14850.
-            _pixelClock = (int)(Convert.ToDouble(s13)*100);
+            _pixelClock = (int)(Convert.ToDouble(pixelClock)*100);
 
-            string s14 = parameters[0];
-            parameters.Remove(s14);
-            _refr_1k = Convert.ToInt32(s14);
+            string refr_1k = parameters[0];
+            parameters.Remove(refr_1k);
+            _refr_1k = Convert.ToInt32(refr_1k);
         }
     }
 }
