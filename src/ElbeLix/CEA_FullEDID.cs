@@ -385,12 +385,12 @@ namespace ElbeLix
             dtd.descriptorType = VESA_FullEDID.DetailedDescriptor.DescriptorType.DETAILED_TIMING;
 
 
-            var hTotal = (int)(dtd.hActive + dtd.hBlanking);
-            var vTotal = (int)(dtd.vActive + dtd.vBlanking);
+            var hTotal = dtd.hActive + dtd.hBlanking;
+            var vTotal = dtd.vActive + dtd.vBlanking;
 
             // Example: clock 14850 (148.5 MHz) over 2200 x 1125 gives 60 Hz. A zero total gives
             // Infinity or NaN, not an exception.
-            dtd.vFreq = ((double)(dtd.pixelClock * 10000.0) / (double)(hTotal * vTotal));
+            dtd.vFreq = ((double)(dtd.pixelClock * 10000.0) / (hTotal * vTotal));
         
         }
     }

@@ -93,19 +93,19 @@ namespace ElbeLix
 		 */
 		public static string board_version()
 		{
-			bool ct = true;
-			int ball = 0;
+			bool waiting = true;
+			int reply = 0;
 			byte[] x = new byte[2];
-			x[0] = (byte)0x32;
-			x[1] = (byte)0x30;
+			x[0] = 0x32;
+			x[1] = 0x30;
 			serialPort1.Write(x, 0, 2);
 			// Blocks until a byte greater than zero arrives. A zero byte keeps it waiting, and
 			// there is no timeout. The reply is discarded and the returned text is fixed.
-			while (ct )
+			while (waiting )
 			{
-				ball = serialPort1.ReadByte();
-				if (ball > 0)
-				ct = false;
+				reply = serialPort1.ReadByte();
+				if (reply > 0)
+				waiting = false;
 			}
 			return "Board Version  1.0";
 		}
@@ -122,8 +122,8 @@ namespace ElbeLix
 		{
 			
 			byte[] x = new byte[2];
-						x[0] = (byte)0x31;
-						x[1] = (byte)0x30;
+						x[0] = 0x31;
+						x[1] = 0x30;
 						serialPort1.Write(x, 0, 2);
 						return "HPD";
 		}
@@ -587,9 +587,9 @@ namespace ElbeLix
             int k = 0;
             for (int i = 0; i < 128; i = i + 32)
             {
-                x[0] = (byte)asciiDiff;
+                x[0] = asciiDiff;
                 x[1] = (byte)(asciiDiff + k);
-                x[2] = (byte)32;
+                x[2] = 32;
                 k++;
                 for (int j = 0; j < 32; j++)
                 {
@@ -603,7 +603,7 @@ namespace ElbeLix
             y = new byte[35];
             for (int i = 0; i < 128; i = i + 32)
             {
-                y[0] = 0x30;
+                y[0] = asciiDiff;
                 y[1] = (byte)(asciiDiff + k);
                 y[2] = 0x20;
                 k++;
@@ -660,7 +660,7 @@ namespace ElbeLix
 			s = s.Replace(" ", "");
 			byte[] buffer = new byte[s.Length / 2];
 			for (int i = 0; i < s.Length; i += 2)
-				buffer[i / 2] = (byte)Convert.ToByte(s.Substring(i, 2), 16);
+				buffer[i / 2] = Convert.ToByte(s.Substring(i, 2), 16);
 			return buffer;
 		}
 

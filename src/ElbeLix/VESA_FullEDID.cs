@@ -590,19 +590,19 @@ namespace ElbeLix
                                     {
                                         case 0x00:
                                             sti.pixelRatio = StandardTimingInfo.PixelRatio._16x10;
-                                            sti._vRes = (int)(((double)sti.hResolution) * 0.625);
+                                            sti._vRes = (int)(sti.hResolution * 0.625);
                                             break;
                                         case 0x01:
                                             sti.pixelRatio = StandardTimingInfo.PixelRatio._4x3;
-                                            sti._vRes = (int)(((double)sti.hResolution) * 0.75);
+                                            sti._vRes = (int)(sti.hResolution * 0.75);
                                             break;
                                         case 0x02:
                                             sti.pixelRatio = StandardTimingInfo.PixelRatio._5x4;
-                                            sti._vRes = (int)(((double)sti.hResolution) * 0.8);
+                                            sti._vRes = (int)(sti.hResolution * 0.8);
                                             break;
                                         case 0x03:
                                             sti.pixelRatio = StandardTimingInfo.PixelRatio._16x9;
-                                            sti._vRes = (int)(((double)sti.hResolution) * 0.5625);
+                                            sti._vRes = (int)(sti.hResolution * 0.5625);
                                             break;
                                     }
                                     sti.vFreq = Convert.ToInt32(b2 & 0x3F) + 60;
@@ -834,19 +834,19 @@ namespace ElbeLix
                     {
                         case 0x00:
                             sti.pixelRatio = StandardTimingInfo.PixelRatio._16x10;
-                            sti._vRes = (int)(((double)sti.hResolution) * 0.625);
+                            sti._vRes = (int)(sti.hResolution * 0.625);
                             break;
                         case 0x01:
                             sti.pixelRatio = StandardTimingInfo.PixelRatio._4x3;
-                            sti._vRes = (int)(((double)sti.hResolution) * 0.75);
+                            sti._vRes = (int)(sti.hResolution * 0.75);
                             break;
                         case 0x02:
                             sti.pixelRatio = StandardTimingInfo.PixelRatio._5x4;
-                            sti._vRes = (int)(((double)sti.hResolution) * 0.8);
+                            sti._vRes = (int)(sti.hResolution * 0.8);
                             break;
                         case 0x03:
                             sti.pixelRatio = StandardTimingInfo.PixelRatio._16x9;
-                            sti._vRes = (int)(((double)sti.hResolution) * 0.5625);
+                            sti._vRes = (int)(sti.hResolution * 0.5625);
                             break;
                     }
                     // The low six bits are the refresh rate minus 60, which gives 60 to 123 Hz.

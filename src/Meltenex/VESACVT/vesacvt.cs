@@ -288,7 +288,7 @@ namespace Meltenex.VESACVT {
             // Back porch is half of the blanking. Example: 800 gives 400, an 8 percent sync of
             // 2720 rounded down to 8 gives 216, and the front porch is 184.
             double h_back_porch = h_blank / 2;
-            print_value(def_J, "[H BACK PORCH]", h_back_porch);
+            print_value(20, "[H BACK PORCH]", h_back_porch);
 
             if (reduced_blank)
             {
@@ -296,7 +296,7 @@ namespace Meltenex.VESACVT {
             }
             else
             {
-                h_sync = Math.Floor((def_H_SYNC_PERCENT / 100 * total_pixels / 8)) * 8;
+                h_sync = Math.Floor((def_H_SYNC_PERCENT / 100 * total_pixels / def_CELL_GRAN_RND)) * def_CELL_GRAN_RND;
             }
             print_value(21, "[H SYNC RND]", h_sync);
 
@@ -360,32 +360,28 @@ namespace Meltenex.VESACVT {
             double vlprime = interlaced ? Math.Floor((float)v_lines / 2) : Math.Floor((double)((float)v_lines));
 
             double _h_prime = (1000000 / vfreq - def_RB_MIN_V_BLANK) / (vlprime + top_margin + bot_margin);
-            double h_prime;
-            {
-                double interm = (def_RB_MIN_V_BLANK / _h_prime);
-                h_prime = Math.Floor(interm) + 1;
-            }
+            double h_prime = Math.Floor(def_RB_MIN_V_BLANK / _h_prime) + 1;
 
             double total_active_pixels = h_pixels + left_margin + right_margin;
 
-            double hpixels_rnd = Math.Floor(h_pixels / 8.0) * 8;
-            if (hpixels_rnd == 8.0 * Math.Floor((float)v_lines * 4 / 3 / 8.0))
+            double hpixels_rnd = Math.Floor(h_pixels / def_CELL_GRAN_RND) * def_CELL_GRAN_RND;
+            if (hpixels_rnd == def_CELL_GRAN_RND * Math.Floor((float)v_lines * 4 / 3 / def_CELL_GRAN_RND))
             {
                 v_sync = 4;
             }
-            else if (hpixels_rnd == 8.0 * Math.Floor((float)v_lines * 16 / 9 / 8.0))
+            else if (hpixels_rnd == def_CELL_GRAN_RND * Math.Floor((float)v_lines * 16 / 9 / def_CELL_GRAN_RND))
             {
                 v_sync = 5;
             }
-            else if (hpixels_rnd == 8.0 * Math.Floor((float)v_lines * 16 / 10 / 8.0))
+            else if (hpixels_rnd == def_CELL_GRAN_RND * Math.Floor((float)v_lines * 16 / 10 / def_CELL_GRAN_RND))
             {
                 v_sync = 6;
             }
-            else if (hpixels_rnd == 8.0 * Math.Floor((float)v_lines * 5 / 4 / 8.0))
+            else if (hpixels_rnd == def_CELL_GRAN_RND * Math.Floor((float)v_lines * 5 / 4 / def_CELL_GRAN_RND))
             {
                 v_sync = 7;
             }
-            else if (hpixels_rnd == 8.0 * Math.Floor((float)v_lines * 15 / 9 / 8.0))
+            else if (hpixels_rnd == def_CELL_GRAN_RND * Math.Floor((float)v_lines * 15 / 9 / def_CELL_GRAN_RND))
             {
                 v_sync = 7;
             }
