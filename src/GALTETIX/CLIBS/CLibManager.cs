@@ -319,17 +319,17 @@ namespace GALTETIX.CLIBS
     private static void cleanBitmaps()
     {
       DirectoryInfo _clibBmp = new DirectoryInfo(_CUSTOM_BMP_LOC);
-      bool _ext;
+      bool _listedExt;
       try
       {
         foreach (FileInfo _fileInfo in _clibBmp.EnumerateFiles())
         {
-          _ext = false;
+          _listedExt = false;
           foreach(string ext in _BMP_EXT)
             if(string.Equals(_fileInfo.Extension, "." + ext, StringComparison.OrdinalIgnoreCase))
-              _ext = true;
+              _listedExt = true;
           // The Exists check skips a file that went away after it was enumerated.
-          if(!_ext)
+          if(!_listedExt)
             if(_fileInfo.Exists)
             {
               try 
@@ -358,16 +358,16 @@ namespace GALTETIX.CLIBS
     private static void cleanVideos()
     {
       DirectoryInfo _clibVid = new DirectoryInfo(_CUSTOM_VID_LOC);
-      bool _ext;
+      bool _listedExt;
       try
       {
         foreach (FileInfo _fileInfo in _clibVid.EnumerateFiles())
         {
-          _ext = false;
+          _listedExt = false;
           foreach(string ext in _VID_EXT)
             if(string.Equals(_fileInfo.Extension, "." + ext, StringComparison.OrdinalIgnoreCase))
-              _ext = true;
-          if(!_ext)
+              _listedExt = true;
+          if(!_listedExt)
             if(_fileInfo.Exists)
             {
               try 
