@@ -179,7 +179,7 @@ namespace GALTETIX
                 lock (messageLock)
                 {
                     while (messageAvailable) Thread.Sleep(10);
-                    readMessage = theSerialPort_InputString.ToUpper().Split('\0').First().Split('|').ToList();
+                    readMessage = STATICS.parseDRADARIOMessage(theSerialPort_InputString);
                     theSerialPort_InputString = theSerialPort_InputString.Substring(theSerialPort_InputString.IndexOf('\0') + 1);
                     messageAvailable = true;
                 }
