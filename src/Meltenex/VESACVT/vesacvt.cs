@@ -170,7 +170,6 @@ namespace Meltenex.VESACVT {
             print_value(7, "[INTERLACE]", interlace);
 
             double pixel_freq;
-            double pixel_freq_norounding;
 
             if (reduced_blank)
             {
@@ -209,7 +208,6 @@ namespace Meltenex.VESACVT {
                 print_value(12, "[TOTAL PIXELS]", total_pixels);
 
                 pixel_freq = vfreq * total_v_lines * total_pixels / 1000000;
-                pixel_freq_norounding = pixel_freq;
                 print_value(13, "[Non-rounded PIXEL FREQ]", pixel_freq);
 
                 // The clock is rounded down to a 0.05 MHz step. Example: 138.6528 becomes 138.65.
@@ -265,7 +263,6 @@ namespace Meltenex.VESACVT {
                 print_value(14, "[TOTAL PIXELS]", total_pixels);
 
                 pixel_freq = total_pixels / h_period_est;
-                pixel_freq_norounding = pixel_freq;
                 print_value(15, "[Non-rounded PIXEL FREQ]", pixel_freq);
 
                 pixel_freq = def_CLOCK_STEP * Math.Floor(pixel_freq / def_CLOCK_STEP);
